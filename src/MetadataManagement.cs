@@ -621,9 +621,14 @@ namespace ViewModel
                     dim_col.source_table_name = drRow["table_name_col"].ToString();
                     // A mismatch means the row belongs to the next dimension. Breaking without
                     // reading leaves that row for the next outer pass. A dimension with no column
-                    // rows has a NULL (empty) table_name_col, which never matches.
+                    // rows has a NULL (empty) table_name_col, which never matches; its own row is
+                    // read past so the next outer pass starts on the next dimension.
                     if (dim_object.source_table_name != dim_col.source_table_name)
                     {
+                        if (dim_object.dim_columns.Count == 0)
+                        {
+                            hasRows = drRow.Read();
+                        }
                         break;
                     }
                     dim_col.source_schema = drRow["schema_col"].ToString();
@@ -756,8 +761,8 @@ namespace ViewModel
                 
                 etl_object.xcs = drRow["$xcs"].ToString();
                 substrings = etl_object.xcs.Split(delimiters, StringSplitOptions.None);
-                // Runs exactly once. The branch is chosen by piece count: 2–3 pieces fill inserted
-                // and updated, 4–6 fill the first five fields, and 7–8 fill all seven. A value
+                // Runs exactly once. The branch is chosen by piece count: 2–4 pieces fill inserted
+                // and updated, 5–6 fill the first five fields, and 7–8 fill all seven. A value
                 // with no delimiter gives one piece and fills nothing.
                 for (int i = 0; i < 1; i++)
                 {
@@ -765,7 +770,7 @@ namespace ViewModel
                     {
                         etl_object.inserted_rows = substrings[0];
                     }
-                    else if (substrings.Length > 1 && substrings.Length < 4)
+                    else if (substrings.Length > 1 && substrings.Length <= 4)
                     {
                         etl_object.inserted_rows = substrings[0];
                         etl_object.updated_rows = substrings[1];

@@ -1,10 +1,8 @@
-using Basic;
 using System;
 using System.Collections.Generic;
 using System.Data.OleDb;
 using System.Data;
 using System.Data.SqlClient;
-using Basic.Enums.Order66;
 using System.Configuration;
 
 namespace ViewModel

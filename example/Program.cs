@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data.Common;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using ViewModel;
+
+namespace Example
+{
+    /// <summary>
+    /// The example host: "sample" makes the sample's stand-in databases, "metadata &lt;idProject&gt;"
+    /// prints what MetadataManagement loads from MD and LOG.
+    /// </summary>
+    static class Program
+    {
+        static int Main(string[] args)
+        {
+            switch (args.FirstOrDefault())
+            {
+                case "sample":
+                    Sample();
+                    return 0;
+                case "metadata" when args.Length == 2:
+                    Print(new MetadataManagement(int.Parse(args[1])));
+                    return 0;
+                default:
+                    Console.Error.WriteLine("usage: Example sample | metadata <idProject>");
+                    return 2;
+            }
+        }
+
+        /// <summary>
+        /// Makes the databases of the sample in the server folder that App.config's MD points at,
+        /// anew each time.
+        /// </summary>
+        static void Sample()
+        {
+            var md = new DbConnectionStringBuilder { ConnectionString = ConfigurationManager.ConnectionStrings["MD"].ConnectionString };
+            string server = md["Data Source"].ToString();
+            if (Directory.Exists(server))
+            {
+                Directory.Delete(server, true);
+            }
+            Run(server, "Sales_MD", "database/MD.sql", "sample/Sales_MD.sql");
+            Run(server, "Sales_LOG", "database/LOG.sql", "sample/Sales_LOG.sql");
+            Console.WriteLine("Sample databases made in " + Path.GetFullPath(server));
+        }
+
+        static void Run(string server, string database, params string[] scripts)
+        {
+            Directory.CreateDirectory(Path.Combine(server, database));
+            var cn = new SqlConnection("Data Source=" + server + ";Initial Catalog=" + database);
+            cn.Open();
+            foreach (string script in scripts)
+            {
+                string sql = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, script));
+                foreach (string batch in Regex.Split(sql, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
+                {
+                    new SqlCommand(batch, cn).ExecuteReader().Close();
+                }
+            }
+            cn.Close();
+        }
+
+        static void List<T>(string title, IEnumerable<T> items, Func<T, string> line)
+        {
+            var list = (items ?? Enumerable.Empty<T>()).ToList();
+            Console.WriteLine(title + ": " + list.Count);
+            foreach (T item in list)
+            {
+                Console.WriteLine("  " + line(item));
+            }
+        }
+
+        static void Print(MetadataManagement m)
+        {
+            Console.WriteLine();
+            Console.WriteLine("Name: " + m.Name);
+            Console.WriteLine("message: " + m.message);
+            Console.WriteLine("error_test: " + m.error_test);
+            List("Connections", m.Connections, c => c.Name + " " + c.Description + " [" + c.db_schemas + "]");
+            List("Source objects", m.extract_phase_info_objects, o => o.source_object_schema + "." + o.source_object_name
+                + " (" + o.load_pattern + ") pk for testing: " + o.primary_key_columns_for_testing
+                + " columns: " + string.Join(", ", o.Source_schemas.Select(c => c.Column_Name))
+                + " tests: " + string.Join(", ", o.tests_extract_phase_info.Select(t => t.Test_Type_ID))
+                + (o.navision_count == null ? "" : " count:" + o.navision_count));
+            List("Dimensions", m.dim_objects, d => d.destination_table_name + " columns: "
+                + string.Join(", ", d.dim_columns.Select(c => c.source_column_name + " (" + c.type_description + ")")));
+            List("Facts", m.fact_objects, f => f.destination_table_name + " from " + f.source_table_name);
+            List("Logs", m.etl_objects, l => l.id + " " + l.schema_name + "." + l.table_name + " " + l.status + " " + l.start_date
+                + " inserted " + l.inserted_rows + " updated " + l.updated_rows + " deleted " + l.deleted_rows);
+            List("Test results", m.tests_objects, t => t.id + " " + t.test_name + " " + t.current_error_status_desc
+                + string.Concat((t.etl_test_result_messages ?? new List<etl_test_result_message>()).Select(x => " | " + x.message_information)));
+            List("Last execution tests", m.last_execution_tests, t => t.id + " " + t.test_name + " " + t.current_error_status_desc);
+            List("Projects", m.Projects, p => p.idProject + " " + p.Name + ", warehouse connections: " + p.Connections.Count);
+        }
+    }
+}

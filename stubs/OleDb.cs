@@ -1,0 +1,115 @@
+// Stand-in for System.Data.OleDb, which works on Windows only: the members that src/ calls. The
+// provider named in the connection string picks what answers: a SQL Server provider (SQLOLEDB,
+// SQLNCLI, MSOLEDBSQL) runs on the SQL-on-SQLite engine of StandIn.SqlEngine.
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Linq;
+using StandIn;
+
+namespace System.Data.OleDb
+{
+    public class OleDbConnection
+    {
+        internal SqlEngine Engine;
+
+        public OleDbConnection(string connectionString)
+        {
+            ConnectionString = connectionString;
+        }
+
+        public string ConnectionString { get; set; }
+
+        public string Database => Engine?.Database ?? SqlEngine.Value(Builder(), "Initial Catalog");
+
+        DbConnectionStringBuilder Builder()
+        {
+            return new DbConnectionStringBuilder { ConnectionString = ConnectionString };
+        }
+
+        public void Open()
+        {
+            string provider = SqlEngine.Value(Builder(), "Provider").ToUpperInvariant();
+            if (provider.StartsWith("SQLOLEDB") || provider.StartsWith("SQLNCLI") || provider.StartsWith("MSOLEDBSQL"))
+            {
+                Engine = SqlEngine.Open(ConnectionString);
+            }
+            else
+            {
+                throw new InvalidOperationException("The '" + provider + "' provider is not registered on the local machine.");
+            }
+        }
+
+        public void Close()
+        {
+            Engine?.Dispose();
+            Engine = null;
+        }
+    }
+
+    public class OleDbParameter
+    {
+        public string ParameterName { get; set; }
+        public object Value { get; set; }
+    }
+
+    public class OleDbParameterCollection : List<OleDbParameter>
+    {
+        public OleDbParameter AddWithValue(string parameterName, object value)
+        {
+            var parameter = new OleDbParameter { ParameterName = parameterName, Value = value };
+            Add(parameter);
+            return parameter;
+        }
+    }
+
+    public class OleDbCommand
+    {
+        public OleDbCommand(string commandText, OleDbConnection connection)
+        {
+            CommandText = commandText;
+            Connection = connection;
+        }
+
+        public string CommandText { get; set; }
+        public OleDbConnection Connection { get; set; }
+        public int CommandTimeout { get; set; }
+        public OleDbParameterCollection Parameters { get; } = new OleDbParameterCollection();
+
+        /// <summary>"?" placeholders take the parameters by position.</summary>
+        internal List<DataTable> Run()
+        {
+            if (Connection?.Engine == null)
+            {
+                throw new InvalidOperationException("The command needs an open connection.");
+            }
+            return Connection.Engine.Execute(CommandText, Parameters.Select(p => new KeyValuePair<string, object>(p.ParameterName, p.Value)).ToList());
+        }
+
+        public OleDbDataReader ExecuteReader()
+        {
+            return new OleDbDataReader(Run());
+        }
+    }
+
+    public class OleDbDataReader : TableReader
+    {
+        internal OleDbDataReader(IList<DataTable> results) : base(results)
+        {
+        }
+    }
+
+    public class OleDbDataAdapter
+    {
+        readonly OleDbCommand command;
+
+        public OleDbDataAdapter(OleDbCommand selectCommand)
+        {
+            command = selectCommand;
+        }
+
+        public int Fill(DataSet dataSet)
+        {
+            return SqlEngine.Fill(dataSet, command.Run());
+        }
+    }
+}
