@@ -96,6 +96,32 @@ namespace Example
                 + string.Concat((t.etl_test_result_messages ?? new List<etl_test_result_message>()).Select(x => " | " + x.message_information)));
             List("Last execution tests", m.last_execution_tests, t => t.id + " " + t.test_name + " " + t.current_error_status_desc);
             List("Projects", m.Projects, p => p.idProject + " " + p.Name + ", warehouse connections: " + p.Connections.Count);
+            foreach (CubeProject project in m.Projects)
+            {
+                foreach (CubeConnections cc in project.Connections)
+                {
+                    Console.WriteLine("Tabular model of " + project.Name + " on DWH " + cc.DWHId + " (" + cc.ConnectionString + ")");
+                    foreach (dimensions_load_phase_info table in cc.Dimensions.Concat(cc.CalculatedDimensions))
+                    {
+                        Console.WriteLine("  " + table.destination_table_schema + " " + table.destination_table_name + table.sufix
+                            + (table.originaltable == null ? "" : " (role of " + table.originaltable + ")"));
+                        foreach (dimensions_load_phase_info_columns c in table.dim_columns)
+                        {
+                            Console.WriteLine("    " + c.TabularType + " " + c.TabularPrefix + c.source_column_name + " " + c.data_type + (c.SSAS_IsHidden == "true" ? " hidden" : ""));
+                        }
+                        foreach (measures_loap_phase_info measure in table.Measures ?? new List<measures_loap_phase_info>())
+                        {
+                            Console.WriteLine("    measure " + measure.name + " = " + measure.calculation);
+                        }
+                        foreach (dimensions_load_phase_info_hierarchies h in table.hierarchies)
+                        {
+                            Console.WriteLine("    hierarchy " + h.name + ": " + string.Join(" > ", h.levels.Select(l => l.ordinal + " " + l.name)));
+                        }
+                    }
+                    List("  relations", cc.relations, r => r.fromTable + "." + r.fromColumn + " -> " + r.toTable + "." + r.toColumn
+                        + " active " + r.isActive + " rely " + r.RelyOnReferentialIntegrity + " " + r.CrossFilter);
+                }
+            }
         }
     }
 }

@@ -735,6 +735,7 @@ namespace ViewModel
                 mlpi.source_column_name = dr["source_column_name"].ToString();
                 mlpi.source_schema = dr["source_schema"].ToString();
                 mlpi.source_table_name = dr["source_table_name"].ToString();
+                mlpi.destination_table_name = dlpi.destination_table_name;
 
                 mlpi.calculation = mlpi.calculation.Replace("{{source_column_name}}", mlpi.source_column_name)
                                                         .Replace("{{source_table_name}}", mlpi.source_table_name)
