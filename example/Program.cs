@@ -12,7 +12,8 @@ namespace Example
 {
     /// <summary>
     /// The example host: "sample" makes the sample's stand-in databases, "metadata &lt;idProject&gt;"
-    /// prints what MetadataManagement loads from MD and LOG.
+    /// prints what MetadataManagement loads from MD and LOG, "database ..." what ModelDatabase
+    /// loads from a database.
     /// </summary>
     static class Program
     {
@@ -26,8 +27,12 @@ namespace Example
                 case "metadata" when args.Length == 2:
                     Print(new MetadataManagement(int.Parse(args[1])));
                     return 0;
+                case "database" when args.Length == 6:
+                    Print(new ModelDatabase(args[1], args[2], args[3], args[4], args[5]));
+                    return 0;
                 default:
-                    Console.Error.WriteLine("usage: Example sample | metadata <idProject>");
+                    Console.Error.WriteLine("usage: Example sample | metadata <idProject>"
+                        + " | database <connection string> <source> <schemas> <connectionType> <connectionId>");
                     return 2;
             }
         }
@@ -46,6 +51,7 @@ namespace Example
             }
             Run(server, "Sales_MD", "database/MD.sql", "sample/Sales_MD.sql");
             Run(server, "Sales_LOG", "database/LOG.sql", "sample/Sales_LOG.sql");
+            Run(server, "Sales_STG", "sample/Sales_STG.sql");
             Console.WriteLine("Sample databases made in " + Path.GetFullPath(server));
         }
 
@@ -121,6 +127,30 @@ namespace Example
                     List("  relations", cc.relations, r => r.fromTable + "." + r.fromColumn + " -> " + r.toTable + "." + r.toColumn
                         + " active " + r.isActive + " rely " + r.RelyOnReferentialIntegrity + " " + r.CrossFilter);
                 }
+            }
+        }
+
+        static void Print(ModelDatabase d)
+        {
+            Console.WriteLine();
+            Console.WriteLine("name: " + d.name);
+            Console.WriteLine("db_size: " + d.db_size);
+            Console.WriteLine("owner: " + d.owner);
+            Console.WriteLine("dbid: " + d.dbid);
+            Console.WriteLine("created: " + d.created);
+            Console.WriteLine("status: " + d.status);
+            Console.WriteLine("compatibility_level: " + d.compatibility_level);
+            List("Files", d.files, f => f.name + " " + f.filename + " " + f.filegroup + " " + f.size + " max " + f.maxsize + " growth " + f.growth);
+            foreach (var (title, list) in new[] { ("Tables", d.tables), ("Views", d.views) })
+            {
+                List(title, list, t => t.schema + "." + t.name + " owner " + t.owner + ", created " + t.created_datetime + ", rows " + t.rows
+                    + string.Concat((t.columns ?? new List<ModelColumn>()).Select(c => "\n    column " + c.name + " " + c.type + " length " + c.length
+                        + " prec " + c.prec + " scale " + c.scale + " nullable " + c.nullable + " " + c.fixedlen + " " + c.collation))
+                    + string.Concat((t.logs ?? new List<etl_table_load_info>()).Select(l => "\n    log " + l.id + " " + l.start_date + " " + l.status
+                        + " inserted " + l.inserted_rows + " updated " + l.updated_rows + " deleted " + l.deleted_rows))
+                    + string.Concat((t.tests ?? new List<etl_test_result>()).Select(x => "\n    test " + x.id + " " + x.test_name + " " + x.current_error_status_desc))
+                    + string.Concat((t.viewCreationSQL ?? new List<string>()).Select(line => "\n    | " + line))
+                    + (string.IsNullOrEmpty(t.viewText) ? "" : "\n    text: " + t.viewText));
             }
         }
     }

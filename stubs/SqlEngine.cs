@@ -26,6 +26,7 @@ namespace StandIn
 
         readonly SqliteConnection db = new SqliteConnection("Data Source=:memory:");
         readonly HashSet<string> attached = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        readonly List<string> schemas = new List<string>();
         readonly Dictionary<string, Regex> likes = new Dictionary<string, Regex>();
         readonly string server;
 
@@ -47,9 +48,10 @@ namespace StandIn
             }
             Database = new DirectoryInfo(Folder).Name;
             db.Open();
-            foreach (string file in Directory.GetFiles(Folder, "*.db"))
+            foreach (string file in Directory.GetFiles(Folder, "*.db").OrderBy(f => f))
             {
                 Attach(file, Path.GetFileNameWithoutExtension(file));
+                schemas.Add(Path.GetFileNameWithoutExtension(file));
             }
             db.CreateFunction("quotename", (string s) => s == null ? null : "[" + s.Replace("]", "]]") + "]");
             db.CreateFunction("charindex", (string find, string s) => CharIndex(find, s, 1));
@@ -105,27 +107,18 @@ namespace StandIn
                         throw new InvalidOperationException("There is already a schema named '" + name + "' in the database.");
                     }
                     Attach(file, name);
+                    schemas.Add(name);
                     continue;
                 }
-                var command = db.CreateCommand();
-                string text = Regex.Replace(Translate(statement), @"\?", m => "@_" + position++);
-                foreach (Match p in Regex.Matches(text, @"(?<![@\w])@(\w+)"))
+                Match exec = Regex.Match(statement, @"^\s*exec(?:ute)?\s+(\w+)\s+(.+?)\s*$", I | RegexOptions.Singleline);
+                if (exec.Success)
                 {
-                    string name = p.Groups[1].Value;
-                    if (command.Parameters.Contains("@" + name)) continue;
-                    object value;
-                    if (name.StartsWith("_") && int.TryParse(name.Substring(1), out int index))
-                    {
-                        value = index < parameters.Count ? parameters[index].Value : throw new InvalidOperationException("No value given for parameter " + (index + 1) + ".");
-                    }
-                    else
-                    {
-                        var found = parameters.Where(kv => string.Equals(kv.Key.TrimStart('@'), name, StringComparison.OrdinalIgnoreCase)).ToList();
-                        value = found.Count > 0 ? found[0].Value : throw new InvalidOperationException("Must declare the scalar variable \"@" + name + "\".");
-                    }
-                    command.Parameters.AddWithValue("@" + name, value ?? DBNull.Value);
+                    // The argument is evaluated as an expression, so it may be "?", "@x" or a literal.
+                    object argument = Prepare("select " + exec.Groups[2].Value, literals, parameters, ref position).ExecuteScalar();
+                    results.AddRange(Procedure(exec.Groups[1].Value, argument?.ToString() ?? ""));
+                    continue;
                 }
-                command.CommandText = Regex.Replace(text, "\x01(\\d+)\x02", m => literals[int.Parse(m.Groups[1].Value)]);
+                var command = Prepare(Translate(statement), literals, parameters, ref position);
                 using (var reader = command.ExecuteReader())
                 {
                     if (reader.FieldCount > 0)
@@ -135,6 +128,148 @@ namespace StandIn
                 }
             }
             return results;
+        }
+
+        /// <summary>Binds "?" by position and "@name" by name, and puts the literals back.</summary>
+        SqliteCommand Prepare(string text, List<string> literals, IList<KeyValuePair<string, object>> parameters, ref int position)
+        {
+            var command = db.CreateCommand();
+            int next = position;
+            text = Regex.Replace(text, @"\?", m => "@_" + next++);
+            position = next;
+            foreach (Match p in Regex.Matches(text, @"(?<![@\w])@(\w+)"))
+            {
+                string name = p.Groups[1].Value;
+                if (command.Parameters.Contains("@" + name)) continue;
+                object value;
+                if (name.StartsWith("_") && int.TryParse(name.Substring(1), out int index))
+                {
+                    value = index < parameters.Count ? parameters[index].Value : throw new InvalidOperationException("No value given for parameter " + (index + 1) + ".");
+                }
+                else
+                {
+                    var found = parameters.Where(kv => string.Equals(kv.Key.TrimStart('@'), name, StringComparison.OrdinalIgnoreCase)).ToList();
+                    value = found.Count > 0 ? found[0].Value : throw new InvalidOperationException("Must declare the scalar variable \"@" + name + "\".");
+                }
+                command.Parameters.AddWithValue("@" + name, value ?? DBNull.Value);
+            }
+            command.CommandText = Regex.Replace(text, "\x01(\\d+)\x02", m => literals[int.Parse(m.Groups[1].Value)]);
+            return command;
+        }
+
+        /// <summary>The system procedures that the project calls, answered from the schema files.</summary>
+        List<DataTable> Procedure(string name, string argument)
+        {
+            switch (name.ToLowerInvariant())
+            {
+                case "sp_helpdb":
+                    string folder = Path.Combine(server, argument);
+                    if (!Directory.Exists(folder))
+                    {
+                        throw new InvalidOperationException("The database '" + argument + "' does not exist.");
+                    }
+                    var files = Directory.GetFiles(folder, "*.db").OrderBy(f => f).Select(f => new FileInfo(f)).ToList();
+                    var databases = Directory.GetDirectories(server).OrderBy(d => d).ToList();
+                    var invariant = CultureInfo.InvariantCulture;
+                    return new List<DataTable>
+                    {
+                        Table("name,db_size,owner,dbid,created,status,compatibility_level", new[] { new object[] {
+                            new DirectoryInfo(folder).Name, string.Format(invariant, "{0,10:0.00} MB", files.Sum(f => f.Length) / 1048576.0),
+                            Environment.UserName, databases.IndexOf(databases.First(d => Path.GetFileName(d).Equals(argument, StringComparison.OrdinalIgnoreCase))) + 1,
+                            Directory.GetCreationTime(folder).ToString("MMM d yyyy", invariant), "Status=ONLINE, Updateability=READ_WRITE", 150 } }),
+                        Table("name,fileid,filename,filegroup,size,maxsize,growth,usage", files.Select((f, i) => new object[] {
+                            Path.GetFileNameWithoutExtension(f.Name), i + 1, f.FullName, "PRIMARY", f.Length / 1024 + " KB", "Unlimited", "64 KB", "data only" }))
+                    };
+                case "sp_help":
+                    string[] object_ = Object(argument, "'table', 'view'");
+                    var columns = db.CreateCommand();
+                    columns.CommandText = "SELECT name, type, \"notnull\", hidden FROM pragma_table_xinfo(@name, @schema)";
+                    columns.Parameters.AddWithValue("@name", object_[1]);
+                    columns.Parameters.AddWithValue("@schema", object_[0]);
+                    var rows = new List<object[]>();
+                    using (var reader = columns.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            rows.Add(new object[] { reader.GetString(0) }.Concat(ColumnType(reader.GetString(1), reader.GetInt64(2) == 1, reader.GetInt64(3) > 0)).ToArray());
+                        }
+                    }
+                    return new List<DataTable>
+                    {
+                        Table("Name,Owner,Type,Created_datetime", new[] { new object[] { object_[1], object_[0],
+                            object_[2] == "view" ? "view" : "user table", File.GetCreationTime(Path.Combine(Folder, object_[0] + ".db")) } }),
+                        Table("Column_name,Type,Computed,Length,Prec,Scale,Nullable,TrimTrailingBlanks,FixedLenNullInSource,Collation", rows)
+                    };
+                case "sp_helptext":
+                    string[] view = Object(argument, "'view'");
+                    return new List<DataTable> { Table("Text", view[3].Split('\n').Select(line => new object[] { line.TrimEnd('\r') })) };
+                default:
+                    throw new InvalidOperationException("Could not find stored procedure '" + name + "'.");
+            }
+        }
+
+        /// <summary>Schema, name, type and SQL of "schema.name" (dbo when no schema is given).</summary>
+        string[] Object(string name, string types)
+        {
+            int dot = name.IndexOf('.');
+            string schema = dot < 0 ? "dbo" : name.Substring(0, dot).Trim('[', ']');
+            name = name.Substring(dot + 1).Trim('[', ']');
+            var find = db.CreateCommand();
+            find.CommandText = "SELECT name, type, sql FROM [" + schema + "].sqlite_master WHERE name = @name COLLATE NOCASE AND type IN (" + types + ")";
+            find.Parameters.AddWithValue("@name", name);
+            using (var reader = attached.Contains(schema) ? find.ExecuteReader() : null)
+            {
+                if (reader == null || !reader.Read())
+                {
+                    throw new InvalidOperationException("The object '" + schema + "." + name + "' does not exist in database '" + Database + "' or is invalid for this operation.");
+                }
+                return new[] { schema, reader.GetString(0), reader.GetString(1), reader.GetString(2) };
+            }
+        }
+
+        /// <summary>Type, Computed, Length, Prec, Scale, Nullable, TrimTrailingBlanks, FixedLenNullInSource and Collation of a declared type, as sp_help gives them.</summary>
+        static object[] ColumnType(string declared, bool notNull, bool computed)
+        {
+            Match m = Regex.Match(declared.ToLowerInvariant(), @"^\s*(\w+)\s*(?:\(\s*(\d+)\s*(?:,\s*(\d+)\s*)?\))?");
+            string type = m.Groups[1].Value;
+            int size = m.Groups[2].Success ? int.Parse(m.Groups[2].Value) : 0;
+            int scale = m.Groups[3].Success ? int.Parse(m.Groups[3].Value) : 0;
+            bool text = type.EndsWith("char") || type.EndsWith("binary");
+            object length = "", prec = "     ", scale_ = "     ";
+            switch (type)
+            {
+                case "tinyint": length = 1; prec = "3"; scale_ = "0"; break;
+                case "smallint": length = 2; prec = "5"; scale_ = "0"; break;
+                case "int": length = 4; prec = "10"; scale_ = "0"; break;
+                case "bigint": length = 8; prec = "19"; scale_ = "0"; break;
+                case "bit": length = 1; break;
+                case "money": length = 8; prec = "19"; scale_ = "4"; break;
+                case "float": length = 8; prec = "53"; break;
+                case "date": length = 3; break;
+                case "datetime": length = 8; break;
+                case "decimal": case "numeric":
+                    int p = size == 0 ? 18 : size;
+                    length = p <= 9 ? 5 : p <= 19 ? 9 : p <= 28 ? 13 : 17; prec = p.ToString(); scale_ = scale.ToString(); break;
+                default:
+                    if (text) length = type.StartsWith("n") ? 2 * size : size;
+                    break;
+            }
+            return new object[] { type, computed ? "yes" : "no", length, prec, scale_, notNull ? "no" : "yes",
+                text ? "no" : "(n/a)", text ? "no" : "(n/a)", text && !type.EndsWith("binary") ? "BINARY" : DBNull.Value };
+        }
+
+        static DataTable Table(string columns, IEnumerable<object[]> rows)
+        {
+            var table = new DataTable();
+            foreach (string column in columns.Split(','))
+            {
+                table.Columns.Add(column, typeof(object));
+            }
+            foreach (object[] row in rows)
+            {
+                table.Rows.Add(row);
+            }
+            return table;
         }
 
         /// <summary>Adds one table per result set, as a data adapter does: Table, Table1, ...</summary>
@@ -202,6 +337,15 @@ namespace StandIn
             {
                 s = s.Substring(0, top.Index) + "select" + top.Groups[1].Value + " " + s.Substring(top.Index + top.Length)
                     + " LIMIT " + top.Groups[2].Value + top.Groups[3].Value;
+            }
+
+            // INFORMATION_SCHEMA.TABLES from the schema files, unless the database has that schema.
+            if (!attached.Contains("INFORMATION_SCHEMA"))
+            {
+                string tables = string.Join(" UNION ALL ", schemas.Select(schema => "SELECT '" + Database.Replace("'", "''") + "' AS TABLE_CATALOG, '" + schema
+                    + "' AS TABLE_SCHEMA, name AS TABLE_NAME, CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM [" + schema
+                    + "].sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%'"));
+                s = Regex.Replace(s, @"(?<![\w.])\[?information_schema\]?\s*\.\s*\[?tables\]?(?![\w\]])", "(" + (tables == "" ? "SELECT NULL AS TABLE_CATALOG, NULL AS TABLE_SCHEMA, NULL AS TABLE_NAME, NULL AS TABLE_TYPE WHERE 0" : tables) + ")", I);
             }
 
             // [database].[schema].[table]
