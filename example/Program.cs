@@ -13,7 +13,7 @@ namespace Example
     /// <summary>
     /// The example host: "sample" makes the sample's stand-in databases, "metadata &lt;idProject&gt;"
     /// prints what MetadataManagement loads from MD and LOG, "database ..." what ModelDatabase
-    /// loads from a database.
+    /// loads from a database, "cube ..." what ModelCubeDocumentator loads from Analysis Services.
     /// </summary>
     static class Program
     {
@@ -30,9 +30,13 @@ namespace Example
                 case "database" when args.Length == 6:
                     Print(new ModelDatabase(args[1], args[2], args[3], args[4], args[5]));
                     return 0;
+                case "cube" when args.Length == 3:
+                    Print(new ModelCubeDocumentator(args[1], args[2]));
+                    return 0;
                 default:
                     Console.Error.WriteLine("usage: Example sample | metadata <idProject>"
-                        + " | database <connection string> <source> <schemas> <connectionType> <connectionId>");
+                        + " | database <connection string> <source> <schemas> <connectionType> <connectionId>"
+                        + " | cube <connection string ending in Initial Catalog=> <initial catalog>");
                     return 2;
             }
         }
@@ -52,6 +56,8 @@ namespace Example
             Run(server, "Sales_MD", "database/MD.sql", "sample/Sales_MD.sql");
             Run(server, "Sales_LOG", "database/LOG.sql", "sample/Sales_LOG.sql");
             Run(server, "Sales_STG", "sample/Sales_STG.sql");
+            Run(server, "Retail", "stubs/msolap-system.sql", "sample/cube_Retail.sql");
+            Run(server, "Planning", "stubs/msolap-system.sql", "sample/cube_Planning.sql");
             Console.WriteLine("Sample databases made in " + Path.GetFullPath(server));
         }
 
@@ -152,6 +158,24 @@ namespace Example
                     + string.Concat((t.viewCreationSQL ?? new List<string>()).Select(line => "\n    | " + line))
                     + (string.IsNullOrEmpty(t.viewText) ? "" : "\n    text: " + t.viewText));
             }
+        }
+
+        static void Print(ModelCubeDocumentator c)
+        {
+            Console.WriteLine();
+            List("Catalogs", c.catalogs, x => x);
+            List("Cubes", c.cubes, x => x.catalog + " " + x.cube_name);
+            List("Measure groups", c.measuregroups, g => g.catalog_cube_masuregroup + (g.is_write_enable ? " (write enabled)" : ""));
+            List("Counters", c.counters, x => x.catalog + ": measure groups " + x.measuregroups + ", direct " + x.directmeasures
+                + ", calculated " + x.calculatedmeasures + ", total " + x.totalmeasures);
+            Console.WriteLine("totalCounter: measure groups " + c.totalCounter.measuregroups + ", direct " + c.totalCounter.directmeasures
+                + ", calculated " + c.totalCounter.calculatedmeasures + ", total " + c.totalCounter.totalmeasures);
+            List("Measures by group", c.measuresByGroup, g => g.catalog + " " + g.group + ": direct " + g.direct + ", calculated " + g.calculated + ", total " + g.total);
+            List("Measures", c.calculatedanddirectmeasures, m => m.catalog_name + " " + m.cube_name + " [" + m.measure_name + "] " + m.expression);
+            List("Tables", c.tables, t => t.catalog_name + " " + t.table_schema + "." + t.table_name + " modified " + t.date_modified);
+            List("Dimensions", c.dimensions, d => d.catalog_name + " " + d.cube_name + " " + d.measuregroup_name + " - " + d.dimension_unique_name);
+            List("Attributes", c.attributes, a => a.catalog_name + " " + a.cube_name + " " + a.dimension_name + " " + a.name + " key " + a.key);
+            List("Hierarchies", c.hierarchies, h => h.catalog + " " + h.cube + " " + h.name + ": " + h.attributes_string);
         }
     }
 }

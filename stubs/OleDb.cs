@@ -1,6 +1,8 @@
 // Stand-in for System.Data.OleDb, which works on Windows only: the members that src/ calls. The
 // provider named in the connection string picks what answers: a SQL Server provider (SQLOLEDB,
-// SQLNCLI, MSOLEDBSQL) runs on the SQL-on-SQLite engine of StandIn.SqlEngine.
+// SQLNCLI, MSOLEDBSQL) runs on the SQL-on-SQLite engine of StandIn.SqlEngine; MSOLAP (Analysis
+// Services) runs on the engine in the catalog folder, whose $SYSTEM.db holds the schema rowsets
+// as tables (layout: msolap-system.sql).
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
@@ -29,7 +31,7 @@ namespace System.Data.OleDb
         public void Open()
         {
             string provider = SqlEngine.Value(Builder(), "Provider").ToUpperInvariant();
-            if (provider.StartsWith("SQLOLEDB") || provider.StartsWith("SQLNCLI") || provider.StartsWith("MSOLEDBSQL"))
+            if (provider.StartsWith("SQLOLEDB") || provider.StartsWith("SQLNCLI") || provider.StartsWith("MSOLEDBSQL") || provider.StartsWith("MSOLAP"))
             {
                 Engine = SqlEngine.Open(ConnectionString);
             }

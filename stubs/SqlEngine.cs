@@ -42,6 +42,11 @@ namespace StandIn
         {
             server = Path.GetFullPath(dataSource ?? "");
             Folder = string.IsNullOrEmpty(catalog) ? server : Path.Combine(server, catalog);
+            if (!Directory.Exists(Folder) && Directory.Exists(server))
+            {
+                // Database names are matched without regard to case, as on SQL Server.
+                Folder = Directory.GetDirectories(server).FirstOrDefault(d => Path.GetFileName(d).Equals(catalog, StringComparison.OrdinalIgnoreCase)) ?? Folder;
+            }
             if (!Directory.Exists(Folder))
             {
                 throw new InvalidOperationException("Cannot open database \"" + catalog + "\": no folder " + Folder);
@@ -338,6 +343,9 @@ namespace StandIn
                 s = s.Substring(0, top.Index) + "select" + top.Groups[1].Value + " " + s.Substring(top.Index + top.Length)
                     + " LIMIT " + top.Groups[2].Value + top.Groups[3].Value;
             }
+
+            // $SYSTEM.x (Analysis Services' schema rowsets) is the schema file $SYSTEM.db.
+            s = Regex.Replace(s, @"(?<![\w.])\$system\.", "[$SYSTEM].", I);
 
             // INFORMATION_SCHEMA.TABLES from the schema files, unless the database has that schema.
             if (!attached.Contains("INFORMATION_SCHEMA"))
