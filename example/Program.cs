@@ -56,6 +56,7 @@ namespace Example
             Run(server, "Sales_MD", "database/MD.sql", "sample/Sales_MD.sql");
             Run(server, "Sales_LOG", "database/LOG.sql", "sample/Sales_LOG.sql");
             Run(server, "Sales_STG", "sample/Sales_STG.sql");
+            Run(server, "ORCL", "stubs/oracle-sys.sql", "sample/ORCL.sql");
             Run(server, "Retail", "stubs/msolap-system.sql", "sample/cube_Retail.sql");
             Run(server, "Planning", "stubs/msolap-system.sql", "sample/cube_Planning.sql");
             Console.WriteLine("Sample databases made in " + Path.GetFullPath(server));

@@ -137,7 +137,7 @@ namespace ViewModel
 
             // The query text is read from a file relative to the working directory, so the tool
             // must be started from its own folder.
-            cmd = new OleDbCommand(System.IO.File.ReadAllText(@".\queries\sp_helpdb_ORACLE.sql"), cn);
+            cmd = new OleDbCommand(System.IO.File.ReadAllText("queries/sp_helpdb_ORACLE.sql"), cn);
             fillDatabaseGeneralInfo(name, cmd, oracle);
 
 
@@ -238,7 +238,7 @@ namespace ViewModel
             else if (source == oracle)
             {
                 // Oracle needs a separate file query; PostgreSQL and DB2 get no file rows at all.
-                cmd = new OleDbCommand(System.IO.File.ReadAllText(@".\queries\sp_helpdb_files_ORACLE.sql"), cn);
+                cmd = new OleDbCommand(System.IO.File.ReadAllText("queries/sp_helpdb_files_ORACLE.sql"), cn);
 
 
                 ds = new DataSet();

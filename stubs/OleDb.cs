@@ -2,7 +2,9 @@
 // provider named in the connection string picks what answers: a SQL Server provider (SQLOLEDB,
 // SQLNCLI, MSOLEDBSQL) runs on the SQL-on-SQLite engine of StandIn.SqlEngine; MSOLAP (Analysis
 // Services) runs on the engine in the catalog folder, whose $SYSTEM.db holds the schema rowsets
-// as tables (layout: msolap-system.sql).
+// as tables (layout: msolap-system.sql); OraOLEDB (Oracle) runs on the engine in the Data Source
+// folder, whose SYS.db holds the dictionary views as tables (layout: oracle-sys.sql) beside the
+// files of the schemas being documented.
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
@@ -34,6 +36,10 @@ namespace System.Data.OleDb
             if (provider.StartsWith("SQLOLEDB") || provider.StartsWith("SQLNCLI") || provider.StartsWith("MSOLEDBSQL") || provider.StartsWith("MSOLAP"))
             {
                 Engine = SqlEngine.Open(ConnectionString);
+            }
+            else if (provider.StartsWith("ORAOLEDB"))
+            {
+                Engine = new SqlEngine(SqlEngine.Value(Builder(), "Data Source"), null);
             }
             else
             {

@@ -66,5 +66,31 @@ namespace ViewModel.Tests
             Assert.Equal("Customer", typed.tables.Single().name);
             Assert.Equal("v_Customer", typed.views.Single().name);
         }
+
+        [Fact]
+        public void DocumentsAnOracleDatabase()
+        {
+            StandInServer.Run("ORCL", "stubs/oracle-sys.sql");
+            StandInServer.Run("ORCL", "data/oracle.sql");
+
+            var database = new ModelDatabase("Provider=OraOLEDB.Oracle;Data Source=standin/ORCL;User Id=hr;Password=hr", "oracle", "HR,SALES", "DWH", "1");
+
+            Assert.Equal(new[] { "ORCL", "1.5 MB", "SYS", "1589003", new DateTime(2025, 5, 1, 10, 0, 0).ToString(), "READ WRITE", "19.0.0" },
+                new[] { database.name, database.db_size, database.owner, database.dbid, database.created, database.status, database.compatibility_level });
+            Assert.Equal(new[] { "/u01/ORCL/system01.dbf 1 SYSTEM 1048576 3435972198 1280", "/u01/ORCL/users01.dbf 4 USERS 524288 3435972198 160" },
+                database.files.Select(f => f.filename + " " + f.id + " " + f.filegroup + " " + f.size + " " + f.maxsize + " " + f.growth));
+
+            Assert.Equal(new[] { "HR.EMPLOYEES", "SALES.Customer" }, database.tables.Select(t => t.schema + "." + t.name));
+            var employees = database.tables[0];
+            Assert.Equal(new[] { "HR", "3", new DateTime(2025, 6, 1, 8, 0, 0).ToString() }, new[] { employees.owner, employees.rows.ToString(), employees.created_datetime.ToString() });
+            Assert.Equal(new[] { "EMPLOYEE_ID NUMBER 22 6 0 N  ", "NAME VARCHAR2 50   Y  AL32UTF8" },
+                employees.columns.Select(c => c.name + " " + c.type + " " + c.length + " " + c.prec + " " + c.scale + " " + c.nullable + " " + c.fixedlen + " " + c.collation));
+            Assert.Equal("1", database.tables[1].columns.Single().fixedlen);
+            Assert.Equal(1, database.tables[1].tests.Single().id);
+
+            var view = Assert.Single(database.views);
+            Assert.Equal(new[] { "EMP_VIEW", "HR", "SELECT NAME FROM EMPLOYEES WHERE EMPLOYEE_ID > 1", "2" }, new[] { view.name, view.owner, view.viewText, view.rows.ToString() });
+            Assert.Equal("NAME", view.columns.Single().name);
+        }
     }
 }
