@@ -4,9 +4,11 @@
 // Services) runs on the engine in the catalog folder, whose $SYSTEM.db holds the schema rowsets
 // as tables (layout: msolap-system.sql); OraOLEDB (Oracle) runs on the engine in the Data Source
 // folder, whose SYS.db holds the dictionary views as tables (layout: oracle-sys.sql) beside the
-// files of the schemas being documented.
+// files of the schemas being documented; a PostgreSQL provider hands on to System.Data.Odbc with
+// the odbc-postgresql driver ("PostgreSQL Unicode") and a real PostgreSQL server.
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Data.Odbc;
 using System.Linq;
 using StandIn;
 
@@ -15,6 +17,7 @@ namespace System.Data.OleDb
     public class OleDbConnection
     {
         internal SqlEngine Engine;
+        internal OdbcConnection Odbc;
 
         public OleDbConnection(string connectionString)
         {
@@ -23,7 +26,7 @@ namespace System.Data.OleDb
 
         public string ConnectionString { get; set; }
 
-        public string Database => Engine?.Database ?? SqlEngine.Value(Builder(), "Initial Catalog");
+        public string Database => Odbc?.Database ?? Engine?.Database ?? SqlEngine.Value(Builder(), "Initial Catalog");
 
         DbConnectionStringBuilder Builder()
         {
@@ -41,6 +44,16 @@ namespace System.Data.OleDb
             {
                 Engine = new SqlEngine(SqlEngine.Value(Builder(), "Data Source"), null);
             }
+            else if (provider.Contains("POSTGRES"))
+            {
+                // Data Source is the server, Location (or Initial Catalog) the database.
+                var cs = Builder();
+                string database = SqlEngine.Value(cs, "Location");
+                Odbc = new OdbcConnection("Driver={PostgreSQL Unicode};Server=" + SqlEngine.Value(cs, "Data Source")
+                    + ";Database=" + (database == "" ? SqlEngine.Value(cs, "Initial Catalog") : database)
+                    + ";Uid=" + SqlEngine.Value(cs, "User ID") + ";Pwd=" + SqlEngine.Value(cs, "Password"));
+                Odbc.Open();
+            }
             else
             {
                 throw new InvalidOperationException("The '" + provider + "' provider is not registered on the local machine.");
@@ -51,6 +64,8 @@ namespace System.Data.OleDb
         {
             Engine?.Dispose();
             Engine = null;
+            Odbc?.Close();
+            Odbc = null;
         }
     }
 
@@ -86,6 +101,19 @@ namespace System.Data.OleDb
         /// <summary>"?" placeholders take the parameters by position.</summary>
         internal List<DataTable> Run()
         {
+            if (Connection?.Odbc != null)
+            {
+                var command = new OdbcCommand(CommandText, Connection.Odbc) { CommandTimeout = CommandTimeout };
+                foreach (OleDbParameter p in Parameters)
+                {
+                    command.Parameters.AddWithValue(p.ParameterName, p.Value ?? DBNull.Value);
+                }
+                var set = new DataSet();
+                new OdbcDataAdapter(command).Fill(set);
+                List<DataTable> tables = set.Tables.Cast<DataTable>().ToList();
+                set.Tables.Clear();
+                return tables;
+            }
             if (Connection?.Engine == null)
             {
                 throw new InvalidOperationException("The command needs an open connection.");

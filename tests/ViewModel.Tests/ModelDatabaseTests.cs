@@ -92,5 +92,51 @@ namespace ViewModel.Tests
             Assert.Equal(new[] { "EMP_VIEW", "HR", "SELECT NAME FROM EMPLOYEES WHERE EMPLOYEE_ID > 1", "2" }, new[] { view.name, view.owner, view.viewText, view.rows.ToString() });
             Assert.Equal("NAME", view.columns.Single().name);
         }
+
+        static string Columns(ModelTable table)
+        {
+            return string.Join(", ", table.columns.Select(c => c.name + " " + c.type + " " + c.length + " " + c.prec + " " + c.scale + " " + c.nullable));
+        }
+
+        [Fact]
+        public void DocumentsAPostgreSqlDatabase()
+        {
+            StandInServer.RunPostgres("viewmodel_pg", "data/postgresql.sql");
+
+            var database = new ModelDatabase("Provider=PostgreSQL OLE DB Provider;Data Source=localhost;Location=viewmodel_pg;User ID=viewmodel;Password=viewmodel",
+                "postgresql", "sales,hr", "DWH", "1");
+
+            Assert.Equal(new[] { "viewmodel_pg", "viewmodel", "No disponible" }, new[] { database.name, database.owner, database.created });
+            Assert.EndsWith("B", database.db_size);
+            Assert.True(int.Parse(database.dbid) > 0);
+            Assert.Equal(new[] { "hr.employee", "sales.Account", "sales.Customer" }, database.tables.Select(t => t.schema + "." + t.name).OrderBy(n => n));
+            var customer = database.tables.Single(t => t.name == "Customer");
+            Assert.Equal("id integer  32 0 NO, name character varying 50   YES, amount numeric  10 2 YES, active boolean 1   YES", Columns(customer));
+            Assert.Equal("id bigint 8 64 0 NO, code character 4   YES", Columns(database.tables.Single(t => t.name == "Account")));
+            Assert.Equal("id smallint 2 16 0 YES, salary double precision 8 53  YES", Columns(database.tables.Single(t => t.name == "employee")));
+            Assert.Equal(1, customer.tests.Single().id);
+
+            Assert.Equal(new[] { "hr.v_employee", "sales.v_customer" }, database.views.Select(v => v.schema + "." + v.name).OrderBy(n => n));
+            var view = database.views.Single(v => v.name == "v_customer");
+            Assert.Contains("FROM sales.\"Customer\"", view.viewText);
+            Assert.Equal(new[] { "id", "name" }, view.columns.Select(c => c.name));
+        }
+
+        [Fact]
+        public void DocumentsADb2DatabaseThroughOdbc()
+        {
+            StandInServer.RunPostgres("viewmodel_db2", "data/postgresql.sql");
+
+            var database = new ModelDatabase(StandInServer.Postgres + "viewmodel_db2", "db2", "sales,hr", "DWH", "1");
+
+            Assert.Equal(new[] { "viewmodel_db2", "No disponible" }, new[] { database.name, database.owner });
+            Assert.Equal(new[] { "hr.employee", "sales.Account", "sales.Customer" }, database.tables.Select(t => t.schema + "." + t.name).OrderBy(n => n));
+            var customer = database.tables.Single(t => t.name == "Customer");
+            Assert.Equal(new[] { "id", "name", "amount", "active" }, customer.columns.Select(c => c.name));
+            Assert.Equal("2 YES", customer.columns[2].scale + " " + customer.columns[2].nullable);
+            Assert.Equal(2, database.tables.Single(t => t.name == "Account").tests.Single().id);
+            Assert.Equal(new[] { "hr.v_employee", "sales.v_customer" }, database.views.Select(v => v.schema + "." + v.name).OrderBy(n => n));
+            Assert.Equal(new[] { "id", "name" }, database.views.Single(v => v.name == "v_customer").columns.Select(c => c.name));
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Data.Odbc;
 using System.Data.SqlClient;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -36,6 +37,18 @@ namespace ViewModel.Tests
             {
                 new SqlCommand(batch, cn).ExecuteReader().Close();
             }
+            cn.Close();
+        }
+
+        /// <summary>The login to the databases that .ci/run makes on the local PostgreSQL server.</summary>
+        public const string Postgres = "Driver={PostgreSQL Unicode};Server=localhost;Uid=viewmodel;Pwd=viewmodel;Database=";
+
+        /// <summary>Runs a file of PostgreSQL SQL in a database of the local server.</summary>
+        public static void RunPostgres(string database, string file)
+        {
+            var cn = new OdbcConnection(Postgres + database);
+            cn.Open();
+            new OdbcCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, file)), cn).ExecuteNonQuery();
             cn.Close();
         }
 

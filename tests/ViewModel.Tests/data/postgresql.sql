@@ -1,0 +1,10 @@
+DROP SCHEMA IF EXISTS sales CASCADE;
+DROP SCHEMA IF EXISTS hr CASCADE;
+CREATE SCHEMA sales;
+CREATE SCHEMA hr;
+CREATE TABLE sales."Customer" (id integer NOT NULL, name varchar(50), amount numeric(10, 2), active boolean);
+CREATE TABLE sales."Account" (id bigint NOT NULL, code char(4));
+CREATE VIEW sales.v_customer AS SELECT id, name FROM sales."Customer";
+CREATE TABLE hr.employee (id smallint, salary double precision);
+CREATE VIEW hr.v_employee AS SELECT id FROM hr.employee;
+INSERT INTO sales."Customer" VALUES (1, 'Ann', 10.5, true), (2, 'Bob', NULL, false);
