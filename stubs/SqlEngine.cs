@@ -180,7 +180,7 @@ namespace StandIn
                     {
                         Table("name,db_size,owner,dbid,created,status,compatibility_level", new[] { new object[] {
                             new DirectoryInfo(folder).Name, string.Format(invariant, "{0,10:0.00} MB", files.Sum(f => f.Length) / 1048576.0),
-                            Environment.UserName, databases.IndexOf(databases.First(d => Path.GetFileName(d).Equals(argument, StringComparison.OrdinalIgnoreCase))) + 1,
+                            Environment.UserName, databases.FindIndex(d => Path.GetFileName(d).Equals(argument, StringComparison.OrdinalIgnoreCase)) + 1,
                             Directory.GetCreationTime(folder).ToString("MMM d yyyy", invariant), "Status=ONLINE, Updateability=READ_WRITE", 150 } }),
                         Table("name,fileid,filename,filegroup,size,maxsize,growth,usage", files.Select((f, i) => new object[] {
                             Path.GetFileNameWithoutExtension(f.Name), i + 1, f.FullName, "PRIMARY", f.Length / 1024 + " KB", "Unlimited", "64 KB", "data only" }))
@@ -350,10 +350,13 @@ namespace StandIn
             // INFORMATION_SCHEMA.TABLES from the schema files, unless the database has that schema.
             if (!attached.Contains("INFORMATION_SCHEMA"))
             {
-                string tables = string.Join(" UNION ALL ", schemas.Select(schema => "SELECT '" + Database.Replace("'", "''") + "' AS TABLE_CATALOG, '" + schema
-                    + "' AS TABLE_SCHEMA, name AS TABLE_NAME, CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM [" + schema
-                    + "].sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%'"));
-                s = Regex.Replace(s, @"(?<![\w.])\[?information_schema\]?\s*\.\s*\[?tables\]?(?![\w\]])", "(" + (tables == "" ? "SELECT NULL AS TABLE_CATALOG, NULL AS TABLE_SCHEMA, NULL AS TABLE_NAME, NULL AS TABLE_TYPE WHERE 0" : tables) + ")", I);
+                s = Regex.Replace(s, @"(?<![\w.])\[?information_schema\]?\s*\.\s*\[?tables\]?(?![\w\]])", m =>
+                {
+                    string tables = string.Join(" UNION ALL ", schemas.Select(schema => "SELECT '" + Database.Replace("'", "''") + "' AS TABLE_CATALOG, '" + schema
+                        + "' AS TABLE_SCHEMA, name AS TABLE_NAME, CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM [" + schema
+                        + "].sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%'"));
+                    return "(" + (tables == "" ? "SELECT NULL AS TABLE_CATALOG, NULL AS TABLE_SCHEMA, NULL AS TABLE_NAME, NULL AS TABLE_TYPE WHERE 0" : tables) + ")";
+                }, I);
             }
 
             // [database].[schema].[table]
