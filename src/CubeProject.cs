@@ -329,8 +329,8 @@ namespace ViewModel
                                    active_for_load,
                                     'fact' destination_table_schema, 
                                    destination_table_name,
-                                   Detect_Deletes,idproject,
-                                   DWHid,OrderGroup,primary_key_columns,stgid
+                                   Detect_Deletes,DWHid,
+                                   idproject,OrderGroup,primary_key_columns,stgid
                             FROM md.load_phase_info)
                             select * from dwTables
                             where idProject=@idProject and DWHid=@dwhid;
@@ -589,8 +589,8 @@ namespace ViewModel
                                     active_for_load,
                                     destination_table_name,
                                     Detect_Deletes,
-                                    idproject,
                                     DWHid,
+                                    idproject,
                                     OrderGroup,
                                     primary_key_columns,
                                     stgid

@@ -36,6 +36,7 @@ namespace ViewModel.Tests
             Assert.Equal(new[] { "Account", "Balance" }, finance.Dimensions.Select(d => d.destination_table_name));
 
             var sales = Assert.Single(projects[0].Connections);
+            Assert.Equal(3, sales.DWHId);
             Assert.Equal("Data Source=standin;Initial Catalog=Sales_DWH;", sales.ConnectionString);
             Assert.Equal(new[] { "dim Customer", "dim Geography", "dim Date", "dim customer1", "fact Sales" },
                 sales.Dimensions.Select(d => d.destination_table_schema + " " + d.destination_table_name + d.sufix));
@@ -71,7 +72,7 @@ namespace ViewModel.Tests
         public void DropDuplicatesNumbersRepeatedTablesAndPrefixesAcrossTheConnection()
         {
             StandInServer.Run("Sales_MD", @"
-                INSERT INTO md.dimensions_load_phase_info VALUES ('etl', 'v_DimBuyer', 'CUSTOMER', 'Y', 'Y', 'BuyerCode', 'N', 2, 1, 1, 1);
+                INSERT INTO md.dimensions_load_phase_info VALUES ('etl', 'v_DimBuyer', 'CUSTOMER', 'Y', 'Y', 'BuyerCode', 'N', 2, 1, 3, 1);
                 INSERT INTO md.dimensions_load_phase_info_columns VALUES
                  ('etl', 'v_DimCustomer', 'Geography_Country', 'nvarchar', 1, 'false'), ('etl', 'v_DimClient', 'Geography_City', 'nvarchar', 1, 'false');
                 INSERT INTO md.dimensions_load_phase_info_columns_lookup (dimension_table_name, dimension_table_column_name, dimension_lookup_table_name,
