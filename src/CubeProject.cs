@@ -301,6 +301,7 @@ namespace ViewModel
 
                 CC.relations.Add(cmp);
             }
+            dr.Close();
 
 
         }
@@ -368,6 +369,7 @@ namespace ViewModel
 
                 CC.Dimensions.Add(dlpi);
             }
+            dr.Close();
         }
 
         /// <summary>
@@ -409,6 +411,7 @@ namespace ViewModel
 
                 dlpi.hierarchies.Add(dlpih);
             }
+            dr.Close();
         }
 
         /// <summary>
@@ -482,9 +485,8 @@ namespace ViewModel
                 dlic.source_column_name = dr["source_column_name"].ToString();
                 dlic.data_type = dr["ssastype"].ToString();
                 dlic.SSAS_IsHidden = dr["SSAS_IsHidden"].ToString();
-                // ToString never returns null, so this default never applies; a NULL database
-                // value gives an empty string.
-                if(dlic.SSAS_IsHidden==null)
+                // A NULL database value reads as an empty string and takes the default.
+                if(string.IsNullOrEmpty(dlic.SSAS_IsHidden))
                 {
                     dlic.SSAS_IsHidden = "true";
                 }
@@ -556,9 +558,11 @@ namespace ViewModel
 
                         dlpi.dim_columns.Add(dlicf);
                     }
+                    drf.Close();
 
                 }
             }
+            dr.Close();
         }
 
         /// <summary>
@@ -700,6 +704,7 @@ namespace ViewModel
 
                 CC.CalculatedDimensions.Add(dlpi);
             }
+            dr.Close();
         }
         /// <summary>
         /// Loads measures of a table and fills the placeholders in their expressions.
@@ -717,6 +722,7 @@ namespace ViewModel
                 datedimension = dr1["SSASDateDimensionName"].ToString();
                 datedimensiondatefield = dr1["SSASDateDimensionDate"].ToString();
             }
+            dr1.Close();
             SqlCommand cm = new SqlCommand(@"select  * From md.Measures
                                 where idproject=@idActualProject and source_table_name=@sourcetable ;", cn);
 
@@ -752,6 +758,7 @@ namespace ViewModel
 
 
             }
+            dr.Close();
         }
         /// <summary>
         /// Replaces the first remaining "{{...}}" with the bracketed name of the measure of the
@@ -784,11 +791,12 @@ namespace ViewModel
                     // replaced by an empty string.
                     patternColumnAttribute = dr["name"].ToString();                       
                 }
+                dr.Close();
 
                 measure.calculation = measure.calculation.Replace("{{" + patternCode + "}}", patternColumnAttribute);
-                // This step lowercases the whole expression, including names and text already
-                // substituted.
-                measure.calculation= measure.calculation.ToLower().Replace("{{pattern_" + patternCode.ToLower() + "}}", patternColumnAttribute);
+                // The placeholder is matched whatever its case; the rest of the expression keeps
+                // its own.
+                measure.calculation= measure.calculation.Replace("{{pattern_" + patternCode + "}}", patternColumnAttribute, StringComparison.OrdinalIgnoreCase);
             }
         }
     }

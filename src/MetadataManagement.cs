@@ -34,9 +34,9 @@ namespace ViewModel
             // Declare connection with md database
             string aux_MD_conn = ConfigurationManager.ConnectionStrings["MD"].ToString();
             // cnMD stays open from here until the end of the constructor. Every fill method reads
-            // from it. Several readers are left open on it at the same time (for example the
-            // Navision companies reader and the row reader, or a row reader and its test queries),
-            // so the MD connection string must enable MultipleActiveResultSets.
+            // from it. Several readers are left open on it at the same time (for example a row
+            // reader and its test queries), so the MD connection string must enable
+            // MultipleActiveResultSets.
             cnMD = new SqlConnection(aux_MD_conn);
             
             //Get log connection string
@@ -62,12 +62,17 @@ namespace ViewModel
             //-->log connection (used in dataset mode)
             // delete autotranslate from string
             int AutoTrans_indexProvider = aux_LOG_conn.ToUpper().IndexOf("AUTO TRANS");
-            // Same removal for the "Auto Translate=...;" keyword, which must also appear and be
-            // terminated by ';'. It runs on the string already stripped of Provider, so the two
-            // indexes are computed independently.
-            int AutoTrans_lengthProvider = aux_LOG_conn.ToUpper().Substring(AutoTrans_indexProvider).IndexOf(";");
-            string AutoTrans_provider = aux_LOG_conn.Substring(AutoTrans_indexProvider, AutoTrans_lengthProvider);
-            aux_LOG_conn = aux_LOG_conn.Remove(AutoTrans_indexProvider, AutoTrans_lengthProvider + 1);
+            // Same removal for the "Auto Translate=...;" keyword, where it appears; a string that
+            // ends without ';' gets one, so the keyword is removed whole even when it comes last.
+            // It runs on the string already stripped of Provider, so the two indexes are computed
+            // independently.
+            if (AutoTrans_indexProvider >= 0)
+            {
+                aux_LOG_conn = aux_LOG_conn.TrimEnd(';') + ";";
+                int AutoTrans_lengthProvider = aux_LOG_conn.ToUpper().Substring(AutoTrans_indexProvider).IndexOf(";");
+                string AutoTrans_provider = aux_LOG_conn.Substring(AutoTrans_indexProvider, AutoTrans_lengthProvider);
+                aux_LOG_conn = aux_LOG_conn.Remove(AutoTrans_indexProvider, AutoTrans_lengthProvider + 1);
+            }
 
             // cnLOG carries the main log readers. cnLOG2 exists so per-test message queries can
             // run while a reader on cnLOG is still open.
@@ -265,8 +270,8 @@ namespace ViewModel
         /// <summary>
         /// Builds one extract_phase_info per active source object from a joined result that has one
         /// row per source column. The outer loop starts an object at the current row. The inner
-        /// loop consumes rows while the schema-name key stays the same. This relies on all rows of
-        /// one object being adjacent in the reader.
+        /// loop consumes rows while the schema-name key stays the same. The rows are ordered by that
+        /// key, so all rows of one object are adjacent in the reader.
         /// </summary>
         private void fillSourceObjects(int idActualProject)
         {
@@ -288,6 +293,7 @@ namespace ViewModel
             {
                 listNavCompanies.Add(drNavCompanies["Company"].ToString());
             }
+            drNavCompanies.Close();
 
             // collect data
             SqlCommand queryRow;
@@ -308,7 +314,8 @@ namespace ViewModel
                                                                                         AND epi.HelperId = sc.HelperId
                                                                                         and epi.STGId=sc.STGID
                                                         LEFT JOIN md.load_patterns lp ON epi.load_pattern_id = lp.load_pattern_id
-                                                WHERE active_for_load = 'Y';", cnMD);
+                                                WHERE active_for_load = 'Y'
+                                                ORDER BY epi.source_object_schema, epi.source_object_name;", cnMD);
             }
             else
             {
@@ -327,7 +334,8 @@ namespace ViewModel
                                                                                         AND epi.HelperId = sc.HelperId
                                                                                         and epi.STGId=sc.STGID
                                                         LEFT JOIN md.load_patterns lp ON epi.load_pattern_id = lp.load_pattern_id
-                                                WHERE active_for_load = 'Y' and idProject=" + this.idActualProject + ";", cnMD);
+                                                WHERE active_for_load = 'Y' and idProject=" + this.idActualProject + @"
+                                                ORDER BY epi.source_object_schema, epi.source_object_name;", cnMD);
             }
             SqlDataReader drRow = queryRow.ExecuteReader();
             #region each source object
@@ -506,6 +514,7 @@ namespace ViewModel
                     s_object.tests_extract_phase_info.Add(t_object);
 
                 }
+                drRow_t.Close();
                 #endregion
 
                 // next
@@ -561,7 +570,8 @@ namespace ViewModel
 
         /// <summary>
         /// Builds dimensions from a join with one row per dimension column. The inner loop takes
-        /// rows while the column's table name equals the dimension's source table name.
+        /// rows while the column's table name equals the dimension's source table name; the rows are
+        /// ordered by that name, so the rows of one dimension are adjacent.
         /// </summary>
         private void fillDimObjects(int idActualProject)
         {
@@ -580,6 +590,7 @@ namespace ViewModel
 		                                    from md.dimensions_load_phase_info dlp 
 		                                    left join md.dimensions_load_phase_info_columns col on dlp.source_table_name = col.source_table_name 
 		                                    left join md.SCD_Types scd on scd.idType = col.changeType 
+		                                    order by dlp.source_table_name
 	                                     ", cnMD);
             }
             else
@@ -588,6 +599,7 @@ namespace ViewModel
 		                                    from md.dimensions_load_phase_info dlp 
 		                                    left join md.dimensions_load_phase_info_columns col on dlp.source_table_name = col.source_table_name 
 		                                    left join md.SCD_Types scd on scd.idType = col.changeType where dlp.idProject=" + this.idActualProject + @"
+		                                    order by dlp.source_table_name
 	                                     ", cnMD);
             }
             SqlDataReader drRow = queryRow.ExecuteReader();
@@ -719,6 +731,7 @@ namespace ViewModel
                         top_log = Convert.ToInt32(drconfig["Documentator_logs"].ToString());
                     }
                 }
+                drconfig.Close();
             }
             catch 
             {
@@ -761,19 +774,25 @@ namespace ViewModel
                 
                 etl_object.xcs = drRow["$xcs"].ToString();
                 substrings = etl_object.xcs.Split(delimiters, StringSplitOptions.None);
-                // Runs exactly once. The branch is chosen by piece count: 2–4 pieces fill inserted
-                // and updated, 5–6 fill the first five fields, and 7–8 fill all seven. A value
-                // with no delimiter gives one piece and fills nothing.
+                // Runs exactly once. The branch is chosen by piece count: 2 pieces fill inserted,
+                // 3 inserted and updated, 4 the first three fields, 5–6 the first five fields, and
+                // 7–8 all seven. A value with no delimiter gives one piece and fills nothing.
                 for (int i = 0; i < 1; i++)
                 {
-                    if (substrings.Length > 1 && substrings.Length < 2)
+                    if (substrings.Length > 1 && substrings.Length < 3)
                     {
                         etl_object.inserted_rows = substrings[0];
                     }
-                    else if (substrings.Length > 1 && substrings.Length <= 4)
+                    else if (substrings.Length > 1 && substrings.Length < 4)
                     {
                         etl_object.inserted_rows = substrings[0];
                         etl_object.updated_rows = substrings[1];
+                    }
+                    else if (substrings.Length > 1 && substrings.Length < 5)
+                    {
+                        etl_object.inserted_rows = substrings[0];
+                        etl_object.updated_rows = substrings[1];
+                        etl_object.deleted_rows = substrings[2];
                     }
                     else if (substrings.Length > 1 && substrings.Length < 7)
                     {
@@ -821,6 +840,7 @@ namespace ViewModel
                         top_test_log = Convert.ToInt32(drconfig["Documentator_unitTest"].ToString());
                     }
                 }
+                drconfig.Close();
             }
             catch 
             {
@@ -942,7 +962,10 @@ namespace ViewModel
                 etl_test_result last_test_log_object = new etl_test_result();
                 last_test_log_object.id = int.Parse(drRow["id"].ToString());
                 last_test_log_object.test_name = drRow["TestName"].ToString();
-                last_test_log_object.execution_date = Convert.ToDateTime(drRow["ExecutionDate"]);
+                if (!Convert.IsDBNull(drRow["ExecutionDate"]))
+                {
+                    last_test_log_object.execution_date = Convert.ToDateTime(drRow["ExecutionDate"]);
+                }
                 aux_important_table = drRow["important_table"].ToString();
                 var parts = last_test_log_object.test_name.Split('.');
 
@@ -1069,6 +1092,7 @@ namespace ViewModel
                 aux_object.fillProjectData(cnMD, aux_object.idProject);
                 this.Projects.Add(aux_object);
             }
+            drProjectos.Close();
         }
 
         #endregion

@@ -50,7 +50,7 @@ namespace ViewModel.Tests
             var fact = sales.Dimensions[4];
             Assert.Equal(new[] { "Column Amount Decimal false", "Column id_sk_Customer Int64 true", "Column id_sk_OrderDate Int64 true",
                 "Column id_sk_ShipDate Int64 true", "Column Quantity Int64 false", "key sk_Sales Int64 true" }, Columns(fact).Split(", ").OrderBy(c => c));
-            Assert.Equal(new[] { "SUM(Sales[Amount])", "totalytd([Total Amount], date[datekey]) /* v_factsales */" }, fact.Measures.Select(m => m.calculation));
+            Assert.Equal(new[] { "SUM(Sales[Amount])", "TOTALYTD([Total Amount], Date[DateKey]) /* v_FactSales */" }, fact.Measures.Select(m => m.calculation));
 
             var calendar = Assert.Single(sales.Dimensions[2].hierarchies);
             Assert.Equal(new[] { "0 Year", "1 Quarter", "2 Month" }, calendar.levels.Select(l => l.ordinal + " " + l.name));
@@ -97,8 +97,8 @@ namespace ViewModel.Tests
 
             var measures = Fill(1).Dimensions.Single(d => d.destination_table_name == "Sales").Measures.ToDictionary(m => m.name, m => m.calculation);
 
-            Assert.Equal("totalytd([Net Amount], date[datekey]) /* v_factsales */", measures["Amount YTD"]);
-            Assert.Equal("count() + amount", measures["Orphan"]);
+            Assert.Equal("TOTALYTD([Net Amount], Date[DateKey]) /* v_FactSales */", measures["Amount YTD"]);
+            Assert.Equal("COUNT() + Amount", measures["Orphan"]);
         }
     }
 }

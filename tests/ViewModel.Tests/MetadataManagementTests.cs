@@ -16,8 +16,8 @@ namespace ViewModel.Tests
             var all = new MetadataManagement(-1);
             Assert.Equal("Sales", all.Name);
             Assert.Equal(8, all.Connections.Count);
-            Assert.Equal(new[] { "Customer", "CRONUS$Item", "Account" }, all.extract_phase_info_objects.Select(o => o.source_object_name));
-            Assert.Equal(new[] { "Customer", "Geography", "Date", "customer", "Account" }, all.dim_objects.Select(d => d.destination_table_name));
+            Assert.Equal(new[] { "Account", "CRONUS$Item", "Customer" }, all.extract_phase_info_objects.Select(o => o.source_object_name));
+            Assert.Equal(new[] { "Account", "customer", "Customer", "Date", "Geography" }, all.dim_objects.Select(d => d.destination_table_name));
             Assert.Equal(new[] { "Sales", "Balance" }, all.fact_objects.Select(f => f.destination_table_name));
             Assert.Equal(new[] { "Sales", "Finance" }, all.Projects.Select(p => p.Name));
             Assert.Equal(new[] { 3, 2, 1 }, all.tests_objects.Select(t => t.id));
@@ -25,27 +25,28 @@ namespace ViewModel.Tests
             var sales = new MetadataManagement(1);
             Assert.Equal(new[] { "HLP-1", "STG-1", "DWH", "LOG", "AUX" }, sales.Connections.Select(c => c.Name));
 
-            var customer = sales.extract_phase_info_objects[0];
+            var customer = sales.extract_phase_info_objects[1];
             Assert.Equal("HLP-1", customer.HelperName);
             Assert.Equal(new[] { "CustomerId", "Name", "timestamp", "Amount", "SYS_CHANGE_VERSION" }, customer.Source_schemas.OrderBy(c => c.ordinal_position).Select(c => c.Column_Name));
             Assert.Equal(new[] { "Amount", "timestamp" }, customer.Source_schemas.Where(c => c.Different_Data_Type).Select(c => c.Column_Name).OrderBy(n => n));
             Assert.Equal("[CustomerId],[Name],cast(timestamp as bigint) timestamp,[Amount] as oldAmount", customer.primary_key_columns_for_testing);
             Assert.Equal(new[] { "PK", "ROWCOUNT" }, customer.tests_extract_phase_info.Select(t => t.Test_Type_ID));
-            var item = sales.extract_phase_info_objects[1];
+            var item = sales.extract_phase_info_objects[0];
             Assert.Equal("[No_]", item.primary_key_columns_for_testing);
             Assert.Equal(" (select count(*) from [dbo].[CRONUS$Item]) + (select count(*) from [dbo].[Contoso$Item])", item.navision_count);
             Assert.Equal(new[] { "No_" }, item.Source_schemas.Select(c => c.Column_Name));
             Assert.Equal(2, sales.extract_phase_info_objects.Count);
 
-            var dimCustomer = sales.dim_objects[0];
+            var dimCustomer = sales.dim_objects[1];
             Assert.Equal(new[] { "CustomerCode Overwrite", "Geography_City Overwrite", "Name History" }, dimCustomer.dim_columns.Select(c => c.source_column_name + " " + c.type_description).OrderBy(c => c));
-            Assert.Empty(sales.dim_objects[3].dim_columns);
+            Assert.Empty(sales.dim_objects[0].dim_columns);
             Assert.Equal(new[] { "Sales" }, sales.fact_objects.Select(f => f.destination_table_name));
             Assert.Equal("Sales", Assert.Single(sales.Projects).Name);
 
             Assert.Equal(new[] { 4, 3, 2 }, sales.etl_objects.Select(l => l.id));
             Assert.Equal("<inserted_rows>10", sales.etl_objects[2].inserted_rows);
             Assert.Equal("<updated_rows>2", sales.etl_objects[2].updated_rows);
+            Assert.Equal("<deleted_rows>1", sales.etl_objects[2].deleted_rows);
             Assert.Equal("<STGId>1", sales.etl_objects[1].STGId);
             Assert.Equal(default, sales.etl_objects[1].end_date);
 
@@ -76,6 +77,7 @@ namespace ViewModel.Tests
                 new[] { logs[6].inserted_rows, logs[6].updated_rows, logs[6].deleted_rows, logs[6].project_name, logs[6].package_name, logs[6].HLPId });
             Assert.Null(logs[7].inserted_rows);
             Assert.Equal("<inserted_rows>1", logs[1].inserted_rows);
+            Assert.Null(logs[1].updated_rows);
         }
 
         [Fact]
@@ -104,7 +106,7 @@ namespace ViewModel.Tests
         {
             StandInServer.Run("Sales_LOG", @"INSERT INTO [log].etl_test_result VALUES
                 (4, 'Other PK', '2026-11-04 04:00:00', 'OK', 1, 'Quality', 'PK', '10#dbo#Customer', '', 0, 0, 'none', '0', 1, 10, 1, 1),
-                (5, 'Loose test', '2026-11-04 04:01:00', 'OK', 1, 'Quality', 'PK', 'no reference', '', 0, 0, 'none', '0', 1, 10, 1, 1)");
+                (5, 'Loose test', NULL, 'OK', 1, 'Quality', 'PK', 'no reference', '', 0, 0, 'none', '0', 1, 10, 1, 1)");
 
             var sales = new MetadataManagement(1);
 
@@ -112,6 +114,7 @@ namespace ViewModel.Tests
             Assert.Equal(new[] { 2 }, new MetadataManagement(2).tests_objects.Select(t => t.id));
             Assert.Equal(new[] { 5, 4, 3, 2, 1 }, sales.last_execution_tests.Select(t => t.id));
             Assert.Equal(10, sales.last_execution_tests[1].id_project);
+            Assert.Equal(default, sales.last_execution_tests[0].execution_date);
         }
     }
 }
