@@ -435,7 +435,7 @@ namespace ViewModel
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Error loading table");
+                Console.WriteLine("Error loading table " + ex.Message);
 
             }
         }
@@ -464,9 +464,12 @@ namespace ViewModel
                     // The direct cast throws if CREATED is null; the exception is not caught here,
                     // so one bad row stops the Oracle load.
                     model.created_datetime = (DateTime)dr["CREATED"];
-                    // NUM_ROWS comes from a left join and is null for never-analysed tables, so
-                    // int.Parse throws on the empty text.
-                    model.rows = int.Parse(dr["rows"].ToString());
+                    // NUM_ROWS comes from a left join and is null for never-analysed tables, which
+                    // keep a row count of 0.
+                    if (!(dr["rows"] is DBNull))
+                    {
+                        model.rows = int.Parse(dr["rows"].ToString());
+                    }
 
 
                     Console.WriteLine("---Obtaining table " + model.name);
@@ -551,9 +554,9 @@ namespace ViewModel
                     model.viewText = dr["view_definition"].ToString();
                     model.owner = dr["table_catalog"].ToString();
                     Console.WriteLine("---Obtaining view " + model.name);
-                    // Views here get isView false, unlike the SQL Server and Oracle paths;
-                    // templates that branch on isView will treat them as tables.
-                    model.isView = false;
+                    // As on the SQL Server and Oracle paths, views get isView true, so their rows
+                    // are counted.
+                    model.isView = true;
                     model.fillTablePostgre(cn, model.name);
                     views.Add(model);
                 }
@@ -575,6 +578,7 @@ namespace ViewModel
 
             // ExecuteScalar returns null when no LOG row exists, and ToString then throws.
             string connectionString = cmdConfig.ExecuteScalar().ToString();
+            cnConfig.Close();
             // Quitamos el provider
             int PI = connectionString.ToUpper().IndexOf("PROVIDER");
             // Assumes a ";" follows the keyword; without one PF is -1 and Remove throws.
@@ -583,11 +587,16 @@ namespace ViewModel
             // PF + 1 also removes the ";", so "Provider=X;Data Source=Y" becomes "Data Source=Y".
             connectionString = connectionString.Remove(PI, PF + 1);
 
-            // Quitamos el auto transaction
+            // Quitamos el auto transaction, where it appears; a string that ends without ";" gets
+            // one, so the keyword is removed whole even when it comes last.
             PI = connectionString.ToUpper().IndexOf("AUTO TRANS");
-            PF = connectionString.ToUpper().Substring(PI).IndexOf(";");
-            string auto_transac = connectionString.Substring(PI, PF);
-            connectionString = connectionString.Remove(PI, PF + 1);
+            if (PI >= 0)
+            {
+                connectionString = connectionString.TrimEnd(';') + ";";
+                PF = connectionString.ToUpper().Substring(PI).IndexOf(";");
+                string auto_transac = connectionString.Substring(PI, PF);
+                connectionString = connectionString.Remove(PI, PF + 1);
+            }
 
 
             // Preparamos la conexion
@@ -733,9 +742,8 @@ namespace ViewModel
                     model.viewText = "";
                     model.owner = dr["TABLE_CATALOG"].ToString();
                     Console.WriteLine("---Obtaining view " + model.name);
-                    // As in the PostgreSQL path, DB2 views are stored with isView false and empty
-                    // view text.
-                    model.isView = false;
+                    // DB2 views get isView true, so their text is read from SYSCAT.VIEWS.
+                    model.isView = true;
                     model.fillTableDB2(cnodbc, model.name);
                     views.Add(model);
                 }

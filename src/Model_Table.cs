@@ -168,14 +168,20 @@ namespace ViewModel
                     // The XCS text is split on the closing tags, so the piece before each closing
                     // tag holds that value with its opening tag still attached; a value with all
                     // seven tags yields eight pieces.
-                    if (substrings.Length > 1 && substrings.Length < 2)
+                    if (substrings.Length > 1 && substrings.Length < 3)
                     {
                         load.inserted_rows = substrings[0];
                     }
-                    else if (substrings.Length > 1 && substrings.Length <= 4)
+                    else if (substrings.Length > 1 && substrings.Length < 4)
                     {
                         load.inserted_rows = substrings[0];
                         load.updated_rows = substrings[1];
+                    }
+                    else if (substrings.Length > 1 && substrings.Length < 5)
+                    {
+                        load.inserted_rows = substrings[0];
+                        load.updated_rows = substrings[1];
+                        load.deleted_rows = substrings[2];
                     }
                     else if (substrings.Length > 1 && substrings.Length < 7)
                     {
@@ -208,13 +214,14 @@ namespace ViewModel
 
 
         /// <summary>
-        /// Column data is matched by table name only, so tables with the same name in other schemas
-        /// that the user can see are mixed in.
+        /// Column data is matched by table name and by the schema as owner, so tables with the same
+        /// name in other schemas are left out.
         /// </summary>
         public void fillTableOracle(OleDbConnection cn,String name)
         {
-            OleDbCommand cmdSelectColumns = new OleDbCommand("SELECT * FROM all_tab_cols WHERE table_name = ?", cn);
+            OleDbCommand cmdSelectColumns = new OleDbCommand("SELECT * FROM all_tab_cols WHERE table_name = ? AND owner = ?", cn);
             cmdSelectColumns.Parameters.AddWithValue("table", name);
+            cmdSelectColumns.Parameters.AddWithValue("owner", schema ?? "");
             OleDbDataReader reader = cmdSelectColumns.ExecuteReader();
             
             if (this.columns == null)

@@ -39,6 +39,8 @@ namespace ViewModel.Tests
             var stgCustomer = database.tables.Single(t => t.schema == "stg" && t.name == "Customer");
             Assert.Equal(new[] { 4, 2, 1 }, stgCustomer.logs.Select(l => l.id));
             Assert.Equal("<updated_rows>2", stgCustomer.logs[1].updated_rows);
+            Assert.Equal("<deleted_rows>1", stgCustomer.logs[1].deleted_rows);
+            Assert.Null(stgCustomer.logs[2].updated_rows);
             Assert.Same(customer.tests[0], stgCustomer.tests[0]);
             Assert.Equal(2, database.tables.Single(t => t.name == "Item").rows);
             Assert.Equal(2, database.tables.Single(t => t.name == "Account").tests.Single().id);
@@ -68,6 +70,17 @@ namespace ViewModel.Tests
         }
 
         [Fact]
+        public void TakesALogConnectionWithoutAutoTranslateOrWithItLast()
+        {
+            StandInServer.Run("Sales_MD", "UPDATE md.connections SET ConnectionString = 'Provider=SQLNCLI11;Data Source=standin;Initial Catalog=Sales_LOG' WHERE ConnectionType = 'LOG'");
+            var database = new ModelDatabase(SqlServer, "sqlserver", "dbo", "DWH", "1");
+            Assert.Equal(new[] { 1 }, database.tables.Single(t => t.name == "Customer").tests.Select(t => t.id));
+
+            StandInServer.Run("Sales_MD", "UPDATE md.connections SET ConnectionString = 'Provider=SQLNCLI11;Data Source=standin;Initial Catalog=Sales_LOG;Auto Translate=False' WHERE ConnectionType = 'LOG'");
+            Assert.Equal(new[] { 3, 2, 1 }, new MetadataManagement(-1).tests_objects.Select(t => t.id));
+        }
+
+        [Fact]
         public void DocumentsAnOracleDatabase()
         {
             StandInServer.Run("ORCL", "stubs/oracle-sys.sql");
@@ -86,6 +99,7 @@ namespace ViewModel.Tests
             Assert.Equal(new[] { "EMPLOYEE_ID NUMBER 22 6 0 N  ", "NAME VARCHAR2 50   Y  AL32UTF8" },
                 employees.columns.Select(c => c.name + " " + c.type + " " + c.length + " " + c.prec + " " + c.scale + " " + c.nullable + " " + c.fixedlen + " " + c.collation));
             Assert.Equal("1", database.tables[1].columns.Single().fixedlen);
+            Assert.Equal(0, database.tables[1].rows);
             Assert.Equal(1, database.tables[1].tests.Single().id);
 
             var view = Assert.Single(database.views);
