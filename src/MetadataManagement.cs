@@ -61,17 +61,16 @@ namespace ViewModel
             
             //-->log connection (used in dataset mode)
             // delete autotranslate from string
-            int AutoTrans_indexProvider = aux_LOG_conn.ToUpper().IndexOf("AUTO TRANS");
+            int indexAutoTranslate = aux_LOG_conn.ToUpper().IndexOf("AUTO TRANS");
             // Same removal for the "Auto Translate=...;" keyword, where it appears; a string that
             // ends without ';' gets one, so the keyword is removed whole even when it comes last.
             // It runs on the string already stripped of Provider, so the two indexes are computed
             // independently.
-            if (AutoTrans_indexProvider >= 0)
+            if (indexAutoTranslate >= 0)
             {
                 aux_LOG_conn = aux_LOG_conn.TrimEnd(';') + ";";
-                int AutoTrans_lengthProvider = aux_LOG_conn.ToUpper().Substring(AutoTrans_indexProvider).IndexOf(";");
-                string AutoTrans_provider = aux_LOG_conn.Substring(AutoTrans_indexProvider, AutoTrans_lengthProvider);
-                aux_LOG_conn = aux_LOG_conn.Remove(AutoTrans_indexProvider, AutoTrans_lengthProvider + 1);
+                int lengthAutoTranslate = aux_LOG_conn.ToUpper().Substring(indexAutoTranslate).IndexOf(";");
+                aux_LOG_conn = aux_LOG_conn.Remove(indexAutoTranslate, lengthAutoTranslate + 1);
             }
 
             // cnLOG carries the main log readers. cnLOG2 exists so per-test message queries can
@@ -80,21 +79,21 @@ namespace ViewModel
             this.cnLOG2 = new SqlConnection(aux_LOG_conn);
 
             // Get database project name
-            SqlCommand queryNameProyecto = new SqlCommand("select DB_NAME() as DBName", cnMD);
-            SqlDataReader drNameProyecto = queryNameProyecto.ExecuteReader();
+            SqlCommand queryDatabaseName = new SqlCommand("select DB_NAME() as DBName", cnMD);
+            SqlDataReader drDatabaseName = queryDatabaseName.ExecuteReader();
             // Get name of project from database name
-            while (drNameProyecto.Read())
+            while (drDatabaseName.Read())
             {
                 // The project name is the database name up to the first underscore, for example
                 // "Sales_MD" gives "Sales". A name without '_' makes IndexOf return -1 and
                 // Substring throw. fillLastExecutionTest rebuilds the MD database name as Name +
                 // "_MD".
-                string aux_name = drNameProyecto["DBName"].ToString();
+                string aux_name = drDatabaseName["DBName"].ToString();
                 aux_name = aux_name.Trim();
                 int indexName = aux_name.IndexOf("_");
                 this.Name = aux_name.Substring(0, indexName);
             }
-            drNameProyecto.Close();
+            drDatabaseName.Close();
             Console.WriteLine("Obtaining metadata...");
             
             //--- Obtener Conexiones
@@ -430,12 +429,12 @@ namespace ViewModel
                 s_object.SchemaVariable = drRow["SchemaVariable"].ToString();
                 s_object.HelperName = drRow["HelperConnection"].ToString();
                 s_object.StagingName = drRow["StagingConnection"].ToString();
-                int aux_n_I_D_PROJECT;
-                Int32.TryParse(drRow["IdProject"].ToString(), out aux_n_I_D_PROJECT);
-                s_object.iDProject = aux_n_I_D_PROJECT;
-                int aux_n_STG_ID;
-                Int32.TryParse(drRow["STGid"].ToString(), out aux_n_STG_ID);
-                s_object.STGId = aux_n_STG_ID;
+                int idProject;
+                Int32.TryParse(drRow["IdProject"].ToString(), out idProject);
+                s_object.iDProject = idProject;
+                int stgId;
+                Int32.TryParse(drRow["STGid"].ToString(), out stgId);
+                s_object.STGId = stgId;
 
                 // new source schema list
                 s_object.Source_schemas = new List<Source_schema>();
@@ -504,12 +503,12 @@ namespace ViewModel
                     t_object.Aggregate_Condition = drRow_t["Aggregate_Condition"].ToString();                    
                     t_object.important_table = drRow_t["important_table"].ToString();
                     
-                    int aux_n_HelperId;
-                    Int32.TryParse(drRow["HelperID"].ToString(), out aux_n_HelperId);
-                    t_object.HelperID = aux_n_HelperId;
-                    int aux_n_STG_Id;
-                    Int32.TryParse(drRow["STGid"].ToString(), out aux_n_STG_Id);
-                    t_object.STGId = aux_n_STG_Id;
+                    int testHelperId;
+                    Int32.TryParse(drRow["HelperID"].ToString(), out testHelperId);
+                    t_object.HelperID = testHelperId;
+                    int testStgId;
+                    Int32.TryParse(drRow["STGid"].ToString(), out testStgId);
+                    t_object.STGId = testStgId;
 
                     s_object.tests_extract_phase_info.Add(t_object);
 
@@ -522,9 +521,8 @@ namespace ViewModel
                 {
                     aux_name = drRow["source_object_schema"].ToString() + "-" + drRow["source_object_name"].ToString();
                 }
-                bool change = true;
-                change = (aux_name == drRow["source_object_schema"].ToString() + "-" + drRow["source_object_name"].ToString());
-                while (change && hasRows)
+                bool sameObject = (aux_name == drRow["source_object_schema"].ToString() + "-" + drRow["source_object_name"].ToString());
+                while (sameObject && hasRows)
                 {
                     #region source schema per source object
                     Source_schema s_schema = new Source_schema();
@@ -554,11 +552,11 @@ namespace ViewModel
                     hasRows = drRow.Read();
                     if (hasRows)
                     {
-                        // change is computed against the previous key before aux_name moves to the
-                        // new one. When a new object starts, the inner loop exits with aux_name
+                        // sameObject is computed against the previous key before aux_name moves to
+                        // the new one. When a new object starts, the inner loop exits with aux_name
                         // already set to that object's key, so the next outer pass matches at
                         // once.
-                        change = (aux_name == drRow["source_object_schema"].ToString() + "-" + drRow["source_object_name"].ToString());
+                        sameObject = (aux_name == drRow["source_object_schema"].ToString() + "-" + drRow["source_object_name"].ToString());
                         aux_name = drRow["source_object_schema"].ToString() + "-" + drRow["source_object_name"].ToString();
                     }
                     #endregion
@@ -603,7 +601,7 @@ namespace ViewModel
 	                                     ", cnMD);
             }
             SqlDataReader drRow = queryRow.ExecuteReader();
-            #region each source object
+            #region each dimension
             // recollim la primera fila
             bool hasRows = drRow.Read();
             while (hasRows)
@@ -624,10 +622,9 @@ namespace ViewModel
                 // new dim columns list
                 dim_object.dim_columns = new List<dimensions_load_phase_info_columns>();
                 dim_objects.Add(dim_object);
-                #region source schema per source object
+                #region columns per dimension
                 // next
-                bool ok = true;
-                while (ok && hasRows)
+                while (hasRows)
                 {
                     dimensions_load_phase_info_columns dim_col = new dimensions_load_phase_info_columns();
                     dim_col.source_table_name = drRow["table_name_col"].ToString();
@@ -726,10 +723,7 @@ namespace ViewModel
                 SqlDataReader drconfig = queryconfig.ExecuteReader();
                 while (drconfig.Read())
                 {
-                    if (drconfig["Documentator_logs"].ToString() != null)
-                    {
-                        top_log = Convert.ToInt32(drconfig["Documentator_logs"].ToString());
-                    }
+                    top_log = Convert.ToInt32(drconfig["Documentator_logs"].ToString());
                 }
                 drconfig.Close();
             }
@@ -738,7 +732,6 @@ namespace ViewModel
             }
             #endregion
 
-            String[] substrings;
             Console.WriteLine("   Filling log objects...");
             // new list
             if (this.etl_objects == null)
@@ -773,45 +766,42 @@ namespace ViewModel
                 etl_object.loaded_by = drRow["loaded_by"].ToString();
                 
                 etl_object.xcs = drRow["$xcs"].ToString();
-                substrings = etl_object.xcs.Split(delimiters, StringSplitOptions.None);
-                // Runs exactly once. The branch is chosen by piece count: 2 pieces fill inserted,
+                string[] substrings = etl_object.xcs.Split(delimiters, StringSplitOptions.None);
+                // The branch is chosen by piece count: 2 pieces fill inserted,
                 // 3 inserted and updated, 4 the first three fields, 5–6 the first five fields, and
                 // 7–8 all seven. A value with no delimiter gives one piece and fills nothing.
-                for (int i = 0; i < 1; i++)
+                if (substrings.Length > 1 && substrings.Length < 3)
                 {
-                    if (substrings.Length > 1 && substrings.Length < 3)
-                    {
-                        etl_object.inserted_rows = substrings[0];
-                    }
-                    else if (substrings.Length > 1 && substrings.Length < 4)
-                    {
-                        etl_object.inserted_rows = substrings[0];
-                        etl_object.updated_rows = substrings[1];
-                    }
-                    else if (substrings.Length > 1 && substrings.Length < 5)
-                    {
-                        etl_object.inserted_rows = substrings[0];
-                        etl_object.updated_rows = substrings[1];
-                        etl_object.deleted_rows = substrings[2];
-                    }
-                    else if (substrings.Length > 1 && substrings.Length < 7)
-                    {
-                        etl_object.inserted_rows = substrings[0];
-                        etl_object.updated_rows = substrings[1];
-                        etl_object.deleted_rows = substrings[2];
-                        etl_object.project_name = substrings[3];
-                        etl_object.package_name = substrings[4];
-                    }
-                    else if (substrings.Length > 1 && substrings.Length < 9)
-                    {
-                        etl_object.inserted_rows = substrings[0];
-                        etl_object.updated_rows = substrings[1];
-                        etl_object.deleted_rows = substrings[2];
-                        etl_object.project_name = substrings[3];
-                        etl_object.package_name = substrings[4];
-                        etl_object.HLPId = substrings[5];
-                        etl_object.STGId = substrings[6];
-                    }
+                    etl_object.inserted_rows = substrings[0];
+                }
+                else if (substrings.Length > 1 && substrings.Length < 4)
+                {
+                    etl_object.inserted_rows = substrings[0];
+                    etl_object.updated_rows = substrings[1];
+                }
+                else if (substrings.Length > 1 && substrings.Length < 5)
+                {
+                    etl_object.inserted_rows = substrings[0];
+                    etl_object.updated_rows = substrings[1];
+                    etl_object.deleted_rows = substrings[2];
+                }
+                else if (substrings.Length > 1 && substrings.Length < 7)
+                {
+                    etl_object.inserted_rows = substrings[0];
+                    etl_object.updated_rows = substrings[1];
+                    etl_object.deleted_rows = substrings[2];
+                    etl_object.project_name = substrings[3];
+                    etl_object.package_name = substrings[4];
+                }
+                else if (substrings.Length > 1 && substrings.Length < 9)
+                {
+                    etl_object.inserted_rows = substrings[0];
+                    etl_object.updated_rows = substrings[1];
+                    etl_object.deleted_rows = substrings[2];
+                    etl_object.project_name = substrings[3];
+                    etl_object.package_name = substrings[4];
+                    etl_object.HLPId = substrings[5];
+                    etl_object.STGId = substrings[6];
                 }
 
                 etl_objects.Add(etl_object);
@@ -835,10 +825,7 @@ namespace ViewModel
                 SqlDataReader drconfig = queryconfig.ExecuteReader();
                 while (drconfig.Read())
                 {
-                    if (drconfig["Documentator_unitTest"].ToString() != null)
-                    {
-                        top_test_log = Convert.ToInt32(drconfig["Documentator_unitTest"].ToString());
-                    }
+                    top_test_log = Convert.ToInt32(drconfig["Documentator_unitTest"].ToString());
                 }
                 drconfig.Close();
             }
@@ -874,43 +861,42 @@ namespace ViewModel
             while (drRow.Read())
             {
                 // new object
-                etl_test_result etl_t_r_object = new etl_test_result();
-                etl_t_r_object.id = int.Parse(drRow["id"].ToString());
-                etl_t_r_object.test_name = drRow["TestName"].ToString();
-                etl_t_r_object.category = drRow["Category"].ToString();
-                etl_t_r_object.test_type = drRow["TestType"].ToString();
+                etl_test_result test_log_object = new etl_test_result();
+                test_log_object.id = int.Parse(drRow["id"].ToString());
+                test_log_object.test_name = drRow["TestName"].ToString();
+                test_log_object.category = drRow["Category"].ToString();
+                test_log_object.test_type = drRow["TestType"].ToString();
                 // ExternalReference must have at least three '#'-separated parts with a numeric
                 // first part, or parsing throws. Spaces are removed from the table part.
                 string[] split = drRow["ExternalReference"].ToString().Split('#');
-                etl_t_r_object.id_project = int.Parse(split[0].ToString());
-                etl_t_r_object.source_schema = split[1].ToString();
-                etl_t_r_object.source_table_name = split[2].ToString().Replace(" ", string.Empty);
-                etl_t_r_object.complete_path = drRow["CompletePath"].ToString();
+                test_log_object.id_project = int.Parse(split[0]);
+                test_log_object.source_schema = split[1];
+                test_log_object.source_table_name = split[2].Replace(" ", string.Empty);
+                test_log_object.complete_path = drRow["CompletePath"].ToString();
                 // These numeric columns must be non-NULL, because int.Parse of an empty string
                 // throws.
-                etl_t_r_object.actual_differences = int.Parse(drRow["ActualDifferences"].ToString());
-                etl_t_r_object.max_differences = int.Parse(drRow["MaxDifferences"].ToString());
-                etl_t_r_object.tolerance_matrix = drRow["ToleranceMatrix"].ToString();
-                etl_t_r_object.current_error_status = drRow["CurrentErrorStatus"].ToString();
-                etl_t_r_object.current_error_status_desc = drRow["CurrentErrorStatusDesc"].ToString();
-                etl_t_r_object.executed = int.Parse(drRow["Executed"].ToString());
-                etl_t_r_object.expend_time_seconds = int.Parse(drRow["ExpendedTimeSeconds"].ToString());
-                etl_t_r_object.performance_target = int.Parse(drRow["PerformanceTarget"].ToString());
-                etl_t_r_object.n_rows_source = int.Parse(drRow["nRowsSource"].ToString());
-                etl_t_r_object.n_rows_destination = int.Parse(drRow["nRowsDestination"].ToString());
+                test_log_object.actual_differences = int.Parse(drRow["ActualDifferences"].ToString());
+                test_log_object.max_differences = int.Parse(drRow["MaxDifferences"].ToString());
+                test_log_object.tolerance_matrix = drRow["ToleranceMatrix"].ToString();
+                test_log_object.current_error_status = drRow["CurrentErrorStatus"].ToString();
+                test_log_object.current_error_status_desc = drRow["CurrentErrorStatusDesc"].ToString();
+                test_log_object.executed = int.Parse(drRow["Executed"].ToString());
+                test_log_object.expend_time_seconds = int.Parse(drRow["ExpendedTimeSeconds"].ToString());
+                test_log_object.performance_target = int.Parse(drRow["PerformanceTarget"].ToString());
+                test_log_object.n_rows_source = int.Parse(drRow["nRowsSource"].ToString());
+                test_log_object.n_rows_destination = int.Parse(drRow["nRowsDestination"].ToString());
                 if (!Convert.IsDBNull(drRow["ExecutionDate"])){
-                etl_t_r_object.execution_date = Convert.ToDateTime(drRow["ExecutionDate"]);
+                test_log_object.execution_date = Convert.ToDateTime(drRow["ExecutionDate"]);
                 }
 
-                if (etl_t_r_object.current_error_status_desc.Equals("Error"))
+                if (test_log_object.current_error_status_desc.Equals("Error"))
                 {
-                    List<etl_test_result_message> aux_message = new List<etl_test_result_message>();
                     // Messages are read on cnLOG2 because drRow still holds cnLOG. The connection
                     // is opened and closed for each failing test.
                     cnLOG2.Open();
                     // collect data
                     SqlCommand queryRows = new SqlCommand(@"select idTest, idResult, MessageInformation from log.etl_test_result tr, log.etl_test_result_messages tm
-                                                                            where tr.id=" + etl_t_r_object.id + " and tr.id=tm.idTest", cnLOG2);
+                                                                            where tr.id=" + test_log_object.id + " and tr.id=tm.idTest", cnLOG2);
                     SqlDataReader drRows = queryRows.ExecuteReader();
                     List<etl_test_result_message> aux_etl_test_result_messages = new List<etl_test_result_message>();
                     while (drRows.Read())
@@ -925,9 +911,9 @@ namespace ViewModel
                     }
                     drRows.Close();
                     cnLOG2.Close();
-                    etl_t_r_object.etl_test_result_messages = aux_etl_test_result_messages;
+                    test_log_object.etl_test_result_messages = aux_etl_test_result_messages;
                 }
-                tests_objects.Add(etl_t_r_object);
+                tests_objects.Add(test_log_object);
 
             }
             drRow.Close();
@@ -967,8 +953,6 @@ namespace ViewModel
                     last_test_log_object.execution_date = Convert.ToDateTime(drRow["ExecutionDate"]);
                 }
                 aux_important_table = drRow["important_table"].ToString();
-                var parts = last_test_log_object.test_name.Split('.');
-
                 last_test_log_object.category = drRow["Category"].ToString();
                 last_test_log_object.test_type = drRow["TestType"].ToString();
                 string[] split = drRow["ExternalReference"].ToString().Split('#');
@@ -976,9 +960,9 @@ namespace ViewModel
                 // the fields it would fill keep their defaults.
                 try
                 {
-                    last_test_log_object.id_project = int.Parse(split[0].ToString());
-                    last_test_log_object.source_schema = split[1].ToString();
-                    last_test_log_object.source_table_name = split[2].ToString().Replace(" ", string.Empty);
+                    last_test_log_object.id_project = int.Parse(split[0]);
+                    last_test_log_object.source_schema = split[1];
+                    last_test_log_object.source_table_name = split[2].Replace(" ", string.Empty);
                 }
                 catch (Exception)
                 {
@@ -1005,7 +989,6 @@ namespace ViewModel
                 }
                 if (last_test_log_object.current_error_status_desc.Equals("Error"))
                 {
-                    List<etl_test_result_message> aux_message = new List<etl_test_result_message>();
                     cnLOG2.Open();
                     // collect data
                     SqlCommand queryRows = new SqlCommand(@"select idTest, idResult, MessageInformation from log.etl_test_result tr, log.etl_test_result_messages tm
@@ -1066,33 +1049,33 @@ namespace ViewModel
         }
         /// <summary>
         /// Replaces Projects with a new list on every call, unlike the other fill methods. Each
-        /// project loads its own details through cnMD while drProjectos is still open on that
+        /// project loads its own details through cnMD while drProjects is still open on that
         /// connection.
         /// </summary>
         private void fillCubeProjects(int idActualProject)
         {
             this.Projects = new List<CubeProject>();
 
-            SqlCommand queryProjectos;
+            SqlCommand queryProjects;
             if (idActualProject == -1)
             {
-                queryProjectos = new SqlCommand("select * from md.projects", cnMD);
+                queryProjects = new SqlCommand("select * from md.projects", cnMD);
             }
             else
             {
-                queryProjectos = new SqlCommand("select * from md.projects where idProject=" + idActualProject, cnMD);
+                queryProjects = new SqlCommand("select * from md.projects where idProject=" + idActualProject, cnMD);
             }
             
-            SqlDataReader drProjectos = queryProjectos.ExecuteReader();
+            SqlDataReader drProjects = queryProjects.ExecuteReader();
 
-            while (drProjectos.Read())
+            while (drProjects.Read())
             {
-                CubeProject aux_object = new CubeProject();
-                aux_object.idProject = int.Parse(drProjectos["idProject"].ToString());
-                aux_object.fillProjectData(cnMD, aux_object.idProject);
-                this.Projects.Add(aux_object);
+                CubeProject project = new CubeProject();
+                project.idProject = int.Parse(drProjects["idProject"].ToString());
+                project.fillProjectData(cnMD, project.idProject);
+                this.Projects.Add(project);
             }
-            drProjectos.Close();
+            drProjects.Close();
         }
 
         #endregion
