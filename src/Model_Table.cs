@@ -161,46 +161,42 @@ namespace ViewModel
                 string[] substrings = load.xcs.Split(separator,
                                    StringSplitOptions.None);
 
-                // This loop runs exactly once; the branches are chosen by how many pieces the
-                // split produced.
-                for (int i = 0; i < 1; i++)
+                // The branches are chosen by how many pieces the split produced.
+                // The XCS text is split on the closing tags, so the piece before each closing
+                // tag holds that value with its opening tag still attached; a value with all
+                // seven tags yields eight pieces.
+                if (substrings.Length > 1 && substrings.Length < 3)
                 {
-                    // The XCS text is split on the closing tags, so the piece before each closing
-                    // tag holds that value with its opening tag still attached; a value with all
-                    // seven tags yields eight pieces.
-                    if (substrings.Length > 1 && substrings.Length < 3)
-                    {
-                        load.inserted_rows = substrings[0];
-                    }
-                    else if (substrings.Length > 1 && substrings.Length < 4)
-                    {
-                        load.inserted_rows = substrings[0];
-                        load.updated_rows = substrings[1];
-                    }
-                    else if (substrings.Length > 1 && substrings.Length < 5)
-                    {
-                        load.inserted_rows = substrings[0];
-                        load.updated_rows = substrings[1];
-                        load.deleted_rows = substrings[2];
-                    }
-                    else if (substrings.Length > 1 && substrings.Length < 7)
-                    {
-                        load.inserted_rows = substrings[0];
-                        load.updated_rows = substrings[1];
-                        load.deleted_rows = substrings[2];
-                        load.project_name = substrings[3];
-                        load.package_name = substrings[4];
-                    }
-                    else if (substrings.Length > 1 && substrings.Length < 9)
-                    {
-                        load.inserted_rows = substrings[0];
-                        load.updated_rows = substrings[1];
-                        load.deleted_rows = substrings[2];
-                        load.project_name = substrings[3];
-                        load.package_name = substrings[4];
-                        load.HLPId = substrings[5];
-                        load.STGId = substrings[6];
-                    }
+                    load.inserted_rows = substrings[0];
+                }
+                else if (substrings.Length > 1 && substrings.Length < 4)
+                {
+                    load.inserted_rows = substrings[0];
+                    load.updated_rows = substrings[1];
+                }
+                else if (substrings.Length > 1 && substrings.Length < 5)
+                {
+                    load.inserted_rows = substrings[0];
+                    load.updated_rows = substrings[1];
+                    load.deleted_rows = substrings[2];
+                }
+                else if (substrings.Length > 1 && substrings.Length < 7)
+                {
+                    load.inserted_rows = substrings[0];
+                    load.updated_rows = substrings[1];
+                    load.deleted_rows = substrings[2];
+                    load.project_name = substrings[3];
+                    load.package_name = substrings[4];
+                }
+                else if (substrings.Length > 1 && substrings.Length < 9)
+                {
+                    load.inserted_rows = substrings[0];
+                    load.updated_rows = substrings[1];
+                    load.deleted_rows = substrings[2];
+                    load.project_name = substrings[3];
+                    load.package_name = substrings[4];
+                    load.HLPId = substrings[5];
+                    load.STGId = substrings[6];
                 }
 
 
@@ -611,11 +607,6 @@ namespace ViewModel
        
         public string data_type { get; set; }
 
-        
-        /// <summary>
-        /// This field is not used by the calculation property, which keeps its own storage.
-        /// </summary>
-        private String _calculation = "";
 
         public string calculation { get; set; }
 
