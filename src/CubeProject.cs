@@ -89,13 +89,13 @@ namespace ViewModel
             // duplicate table gets sufix 2 even if the first duplicate had a different name.
             int SourceTablesDuplicates = 1;
             int ColumnsDuplicates = 1;
-            List<string> fisicaltablesNames = new List<string>();
+            List<string> physicalTableNames = new List<string>();
            
             foreach (dimensions_load_phase_info dlpi in CC.Dimensions)
             {
                 bool found = false;
                 //Check dimension or fact tables duplicates
-                foreach (string actualName in fisicaltablesNames)
+                foreach (string actualName in physicalTableNames)
                 {
                     // Comparison ignores case, so "Customer" and "customer" count as the same
                     // table.
@@ -114,7 +114,7 @@ namespace ViewModel
                 {
                     // Only the first holder of a name is recorded; later duplicates are renamed
                     // and not added, so three tables named X end up with no sufix, "1" and "2".
-                    fisicaltablesNames.Add(dlpi.destination_table_name);
+                    physicalTableNames.Add(dlpi.destination_table_name);
                 }
 
                 //Check Columns prefix duplicates
@@ -136,7 +136,7 @@ namespace ViewModel
                     {
                         // Example: with ColumnsDuplicates at 3, a repeated prefix "Date_" becomes
                         // "Date_3"; the renamed name is not added to ColumnsNames.
-                        dlpic.TabularPrefix = dlpic.TabularPrefix + ColumnsDuplicates.ToString();//Generate an unique source table sufix.
+                        dlpic.TabularPrefix = dlpic.TabularPrefix + ColumnsDuplicates.ToString();//Generate an unique column prefix.
                         ColumnsDuplicates = ColumnsDuplicates + 1;
                     }
                     else
@@ -149,13 +149,13 @@ namespace ViewModel
             }
 
             
-            // Same rules as the loop above, sharing fisicaltablesNames and both counters, so a
+            // Same rules as the loop above, sharing physicalTableNames and both counters, so a
             // role copy named like a plain table gets a sufix.
             foreach (dimensions_load_phase_info dlpi in CC.CalculatedDimensions)
             {
                 bool found = false;
                 //Check dimension or fact tables duplicates
-                foreach (string actualName in fisicaltablesNames)
+                foreach (string actualName in physicalTableNames)
                 {
                     if (actualName.ToLower() == dlpi.destination_table_name.ToLower())
                     {
@@ -170,7 +170,7 @@ namespace ViewModel
                 }
                 else
                 {
-                    fisicaltablesNames.Add(dlpi.destination_table_name);
+                    physicalTableNames.Add(dlpi.destination_table_name);
                 }
 
                 //Check Columns prefix duplicates
@@ -188,7 +188,7 @@ namespace ViewModel
                     }
                     if (found)
                     {
-                        dlpic.TabularPrefix = dlpic.TabularPrefix + ColumnsDuplicates.ToString();//Generate an unique source table sufix.
+                        dlpic.TabularPrefix = dlpic.TabularPrefix + ColumnsDuplicates.ToString();//Generate an unique column prefix.
                         ColumnsDuplicates = ColumnsDuplicates + 1;
                     }
                     else
@@ -284,22 +284,21 @@ namespace ViewModel
 
             while (dr.Read())
             {
-                dimensions_facts_load_phase_info_relationships cmp = new dimensions_facts_load_phase_info_relationships();
-                cmp.CrossFilter = dr["SSAS_CrossFilter"].ToString();
-                cmp.fromCardinality = dr["SSAS_fromCardinality"].ToString();
-                cmp.fromColumn = dr["SSAS_fromColumn"].ToString();
-                cmp.fromTable = dr["SSAS_fromTable"].ToString();
-                cmp.toColumn = dr["SSAS_toColumn"].ToString();
-                cmp.toTable = dr["SSAS_toTable"].ToString();
+                dimensions_facts_load_phase_info_relationships relation = new dimensions_facts_load_phase_info_relationships();
+                relation.CrossFilter = dr["SSAS_CrossFilter"].ToString();
+                relation.fromCardinality = dr["SSAS_fromCardinality"].ToString();
+                relation.fromColumn = dr["SSAS_fromColumn"].ToString();
+                relation.fromTable = dr["SSAS_fromTable"].ToString();
+                relation.toColumn = dr["SSAS_toColumn"].ToString();
+                relation.toTable = dr["SSAS_toTable"].ToString();
                 // isActive and RelyOnReferentialIntegrity are lowercased so a bit value reads
                 // "true" or "false".
-                cmp.isActive = dr["SSAS_isActive"].ToString().ToLower();
-                cmp.RelyOnReferentialIntegrity = dr["SSAS_RelyOnReferentialIntegrity"].ToString().ToLower();
-                cmp.securityFilteringBehavior = dr["SSAS_securityFilteringBehavior"].ToString();
-                cmp.fromCardinality = dr["SSAS_fromCardinality"].ToString();
-                cmp.toCardinality = dr["SSAS_toCardinality"].ToString();
+                relation.isActive = dr["SSAS_isActive"].ToString().ToLower();
+                relation.RelyOnReferentialIntegrity = dr["SSAS_RelyOnReferentialIntegrity"].ToString().ToLower();
+                relation.securityFilteringBehavior = dr["SSAS_securityFilteringBehavior"].ToString();
+                relation.toCardinality = dr["SSAS_toCardinality"].ToString();
 
-                CC.relations.Add(cmp);
+                CC.relations.Add(relation);
             }
             dr.Close();
 
@@ -399,7 +398,7 @@ namespace ViewModel
                 int ordinal = 0;
                 // Each level uses the list entry as both name and column, with ordinal equal to
                 // its position in the list; spaces around commas are kept.
-                foreach (string atr in dr["levels"].ToString().Split(',').ToList())
+                foreach (string atr in dr["levels"].ToString().Split(','))
                 {
                     hierachy_levels hl = new hierachy_levels();
                     hl.name = atr;
@@ -512,28 +511,25 @@ namespace ViewModel
                 dlic.source_column_name = dr["column_output_name"].ToString();
                 dlic.data_type = "Int64";
                 dlic.TabularType = "ForeignKey";
-                if(dlic.SSAS_IsHidden==null)
-                {
-                    dlic.SSAS_IsHidden = "true";
-                }
+                dlic.SSAS_IsHidden = "true";
                 dlpi.dim_columns.Add(dlic);
 
                 // Spaces are removed so "a, b" splits into "a" and "b".
-                string columsLookup = dr["OtherColumns"].ToString().Replace(" ","");
-                if (columsLookup!="")
+                string columnsLookup = dr["OtherColumns"].ToString().Replace(" ","");
+                if (columnsLookup!="")
                 {
-                    string[] strColumnsArr = columsLookup.Split(',');
+                    string[] strColumnsArr = columnsLookup.Split(',');
                     // Builds one parameter per name. Example: "a,b" gives " in (@col0,@col1)",
                     // which is then bound value by value below.
-                    columsLookup = " in (" + String.Join<string>(",", strColumnsArr.Select<string, string>((stri, index) => "@col" + index).ToArray<string>()) + ")";
-                    string sb = @"select dlic.*,c.ssastype 
+                    columnsLookup = " in (" + String.Join(",", strColumnsArr.Select((column, index) => "@col" + index)) + ")";
+                    string sql = @"select dlic.*,c.ssastype 
                                                     from md.dimensions_load_phase_info dli inner join
                                                         md.dimensions_load_phase_info_columns dlic on dli.source_schema = dlic.source_schema and dli.source_table_name = dlic.source_table_name
                                                         inner join md.Converts c on dlic.data_type = c.SQLType
                                     where dli.destination_table_name = @destination_table_name
-                              and source_column_name " + columsLookup;
+                              and source_column_name " + columnsLookup;
 
-                    SqlCommand cm2 = new SqlCommand(sb, cn);
+                    SqlCommand cm2 = new SqlCommand(sql, cn);
                     cm2.Parameters.AddWithValue("destination_table_name", dr["dimension_lookup_table_name"].ToString());
                     for (int index = 0; index < strColumnsArr.Length; index++)
                     {
