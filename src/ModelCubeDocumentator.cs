@@ -111,13 +111,13 @@ namespace ViewModel
             cn.Open();
             catalogs = new List<string>();
             OleDbCommand cmd = new OleDbCommand("Select * from $SYSTEM.DBSCHEMA_CATALOGS", cn);
-            DataSet null1 = new DataSet();
+            DataSet table = new DataSet();
             OleDbDataAdapter da = new OleDbDataAdapter(cmd);
-            da.Fill(null1);
+            da.Fill(table);
             Console.WriteLine("The catalogs in the server are: ");
             // The catalogs come back in the order the server returns them, and that order carries
             // through every later list and counter.
-            foreach (DataRow row in null1.Tables[0].Rows)
+            foreach (DataRow row in table.Tables[0].Rows)
             {
                 string data = (string)row["CATALOG_NAME"];
                 this.catalogs.Add(data);
@@ -176,7 +176,7 @@ namespace ViewModel
 
                         // Cubes are de-duplicated on the pair of catalog and cube name. The same
                         // cube name can appear in two catalogs and is kept once for each.
-                        if (this.cubes.ToList().Where(x => x.cube_name == measuregroup.cube_name && x.catalog == measuregroup.catalog_name).ToList().Count == 0)
+                        if (!this.cubes.Any(x => x.cube_name == measuregroup.cube_name && x.catalog == measuregroup.catalog_name))
                         {
                             var cubeinfo = new ModelCubeInfo();
                             cubeinfo.catalog = measuregroup.catalog_name;
@@ -283,7 +283,7 @@ namespace ViewModel
                         );
                     // Line breaks of any style (CRLF, CR or LF) become "<br />". The stored
                     // expression is therefore HTML-ready text rather than the raw expression.
-                    measuretemp.expression = System.Text.RegularExpressions.Regex.Replace(measuretemp.expression, @"\r\n?|\n", "<br />");
+                    measuretemp.expression = Regex.Replace(measuretemp.expression, @"\r\n?|\n", "<br />");
                     measuretemp.levels_list = (
                         row["LEVELS_LIST"] == null ? string.Empty : row["LEVELS_LIST"].ToString()
                         );
@@ -369,37 +369,37 @@ namespace ViewModel
                 da.Fill(table);
                 foreach (DataRow row in table.Tables[0].Rows)
                 {
-                    var dimention = new ModelCubeDimension();
-                    dimention.catalog_name = catalog;
-                    dimention.cube_name = (
+                    var dimension = new ModelCubeDimension();
+                    dimension.catalog_name = catalog;
+                    dimension.cube_name = (
                         row["CUBE_NAME"] == null ? string.Empty : row["CUBE_NAME"].ToString()
                         );
-                    dimention.dimension_cardinality = (
+                    dimension.dimension_cardinality = (
                         row["DIMENSION_CARDINALITY"] == null ? string.Empty : row["DIMENSION_CARDINALITY"].ToString()
                         );
-                    dimention.dimension_granularity = (
+                    dimension.dimension_granularity = (
                         row["DIMENSION_GRANULARITY"] == null ? string.Empty : row["DIMENSION_GRANULARITY"].ToString()
                         );
-                    dimention.dimension_is_fact_dimension = (
+                    dimension.dimension_is_fact_dimension = (
                         row["DIMENSION_IS_FACT_DIMENSION"] == null ? string.Empty : row["DIMENSION_IS_FACT_DIMENSION"].ToString()
                         );
-                    dimention.dimension_is_visible = (
+                    dimension.dimension_is_visible = (
                         row["DIMENSION_IS_VISIBLE"] == null ? string.Empty : row["DIMENSION_IS_VISIBLE"].ToString()
                         );
-                    dimention.dimension_unique_name = (
+                    dimension.dimension_unique_name = (
                         row["DIMENSION_UNIQUE_NAME"] == null ? string.Empty : row["DIMENSION_UNIQUE_NAME"].ToString()
                         );
-                    dimention.measuregroup_cardinality = (
+                    dimension.measuregroup_cardinality = (
                         row["MEASUREGROUP_CARDINALITY"] == null ? string.Empty : row["MEASUREGROUP_CARDINALITY"].ToString()
                         );
-                    dimention.measuregroup_name = (
+                    dimension.measuregroup_name = (
                         row["MEASUREGROUP_NAME"] == null ? string.Empty : row["MEASUREGROUP_NAME"].ToString()
                         );
-                    dimention.schema_name = (
+                    dimension.schema_name = (
                         row["SCHEMA_NAME"] == null ? string.Empty : row["SCHEMA_NAME"].ToString()
                         );
  
-                    dimensions.Add(dimention);
+                    dimensions.Add(dimension);
 
                 }
                 this.cn.Close();
@@ -501,11 +501,11 @@ namespace ViewModel
                     var recLevel = 0;
                     // If LEVEL_NUMBER does not parse, recLevel stays 0 and the level sorts first
                     // in attributes_string.
-                    var test = int.TryParse(row["LEVEL_NUMBER"].ToString(), out recLevel);
+                    int.TryParse(row["LEVEL_NUMBER"].ToString(), out recLevel);
                     // Hierarchies are matched on catalog, cube and hierarchy name together. The
                     // same hierarchy name in another cube or catalog starts a separate entry.
-                    var reclsit = this.hierarchies.ToList().Where(x => x.catalog == catalog && x.cube == recCube && x.name == recHierarchy).ToList();
-                    Hierarchy recItem = reclsit.Count == 0 ? null : reclsit[0];
+                    var matches = this.hierarchies.Where(x => x.catalog == catalog && x.cube == recCube && x.name == recHierarchy).ToList();
+                    Hierarchy recItem = matches.Count == 0 ? null : matches[0];
                     if (recItem == null)
                     {
                         var newHierarchy = new Hierarchy();
@@ -527,10 +527,9 @@ namespace ViewModel
             }
             // Single-level hierarchies are dropped here. This also guarantees at least two
             // attributes per hierarchy, so ordered[0] below always exists.
-            this.hierarchies = hierarchies.ToList().Where(x => x.attributes.Count > 1).ToList();
+            this.hierarchies = hierarchies.Where(x => x.attributes.Count > 1).ToList();
             foreach(var recHierarchy in hierarchies)
             {
-                var attribuesCount = recHierarchy.attributes.Count;
                 // The levels are ordered by level number, not by the order the rows arrived. For
                 // example, Month(3), Year(1) and Quarter(2) produce "Year > Quarter > Month".
                 var ordered = recHierarchy.attributes.OrderBy(x => x.level).ToList();
