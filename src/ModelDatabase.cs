@@ -33,7 +33,7 @@ namespace ViewModel
             // SQL Server path over OLE DB.
             switch (source.ToLower())
             {
-                case "sqlserver":
+                case sqlserver:
                     cn = new OleDbConnection(ConString);
                     cn.Open();
                     fillDatabaseSQLServer();
@@ -41,21 +41,21 @@ namespace ViewModel
                     cn.Close();
                     break;
 
-                case "oracle":
+                case oracle:
                     cn = new OleDbConnection(ConString);
                     cn.Open();
                     fillDatabaseOracle();
                     fillTablesOracle(schemas);
                     cn.Close();
                     break;
-                case "postgresql":
+                case postgresql:
                     cn = new OleDbConnection(ConString);
                     cn.Open();
                     fillDatabasePostgre();
                     fillTablesPostgre(schemas);
                     cn.Close();
                     break;
-                case "db2":
+                case db2:
                     // DB2 is the only engine read through ODBC, so cn stays null on this path and
                     // the later null check skips it.
                     cnodbc = new OdbcConnection(ConString);
@@ -99,7 +99,7 @@ namespace ViewModel
 
             // Only the database name is taken from DB2; the schemata query result is read but not
             // used for any detail.
-            this.name = cnodbc.Database.ToString();
+            this.name = cnodbc.Database;
 
             Console.WriteLine("-Obtaining database " + name);
 
@@ -157,7 +157,7 @@ namespace ViewModel
                 files = new List<ModelDBFile>();
             }
 
-            this.name = cn.Database.ToString();
+            this.name = cn.Database;
 
             // Confirms the connected database is a non-template one; if no row matches, Rows[0]
             // throws and loading stops.
@@ -181,7 +181,7 @@ namespace ViewModel
         }
         public void fillDatabaseSQLServer()
         {
-            this.name = cn.Database.ToString();
+            this.name = cn.Database;
             OleDbCommand cmd = new OleDbCommand("exec sp_helpdb ?", cn);
             // The parameter name is ignored by OLE DB; only its position against the single "?"
             // counts.
@@ -328,7 +328,6 @@ namespace ViewModel
             string db = ConfigurationManager.ConnectionStrings["MD"].ToString();
             cnMD = new SqlConnection(db);
             cnMD.Open();
-            sourceObject = "";
 
             // For HLP connections only tables named in the extract list for this helper id are
             // kept; other connection types take every table in the schemas.
@@ -387,7 +386,7 @@ namespace ViewModel
                         string tableType = dr["TABLE_TYPE"].ToString();
                         ModelTable model = new ModelTable();
                         model.schema = dr["TABLE_SCHEMA"].ToString();
-                        Console.Write(model.schema); ;
+                        Console.Write(model.schema);
                         model.name = dr["TABLE_NAME"].ToString();
                         Console.WriteLine("---Obtaining table " + model.name);
 
@@ -580,22 +579,23 @@ namespace ViewModel
             string connectionString = cmdConfig.ExecuteScalar().ToString();
             cnConfig.Close();
             // Quitamos el provider
-            int PI = connectionString.ToUpper().IndexOf("PROVIDER");
-            // Assumes a ";" follows the keyword; without one PF is -1 and Remove throws.
-            int PF = connectionString.ToUpper().Substring(PI).IndexOf(";");
-            string provider = connectionString.Substring(PI, PF);
-            // PF + 1 also removes the ";", so "Provider=X;Data Source=Y" becomes "Data Source=Y".
-            connectionString = connectionString.Remove(PI, PF + 1);
+            int indexProvider = connectionString.ToUpper().IndexOf("PROVIDER");
+            // Assumes a ";" follows the keyword; without one lengthProvider is -1 and Substring
+            // throws.
+            int lengthProvider = connectionString.ToUpper().Substring(indexProvider).IndexOf(";");
+            string provider = connectionString.Substring(indexProvider, lengthProvider);
+            // lengthProvider + 1 also removes the ";", so "Provider=X;Data Source=Y" becomes
+            // "Data Source=Y".
+            connectionString = connectionString.Remove(indexProvider, lengthProvider + 1);
 
-            // Quitamos el auto transaction, where it appears; a string that ends without ";" gets
+            // Quitamos el auto translate, where it appears; a string that ends without ";" gets
             // one, so the keyword is removed whole even when it comes last.
-            PI = connectionString.ToUpper().IndexOf("AUTO TRANS");
-            if (PI >= 0)
+            int indexAutoTranslate = connectionString.ToUpper().IndexOf("AUTO TRANS");
+            if (indexAutoTranslate >= 0)
             {
                 connectionString = connectionString.TrimEnd(';') + ";";
-                PF = connectionString.ToUpper().Substring(PI).IndexOf(";");
-                string auto_transac = connectionString.Substring(PI, PF);
-                connectionString = connectionString.Remove(PI, PF + 1);
+                int lengthAutoTranslate = connectionString.ToUpper().Substring(indexAutoTranslate).IndexOf(";");
+                connectionString = connectionString.Remove(indexAutoTranslate, lengthAutoTranslate + 1);
             }
 
 
@@ -633,14 +633,12 @@ namespace ViewModel
                 }
 
                 // Extraer vinculo a tabla
-                string[] wiki_overall_info = dr["ExternalReference"].ToString().Split('#');
-                string wiki_code;
+                string[] split = dr["ExternalReference"].ToString().Split('#');
                 try
                 {
-                    wiki_code = wiki_overall_info[0].ToString();
-                    test.id_project = int.Parse(wiki_overall_info[0].ToString());
-                    test.source_schema = wiki_overall_info[1].ToString();
-                    test.source_table_name = wiki_overall_info[2].ToString().Replace(" ", string.Empty);
+                    test.id_project = int.Parse(split[0]);
+                    test.source_schema = split[1];
+                    test.source_table_name = split[2].Replace(" ", string.Empty);
                 }
                 catch (Exception ex)
                 {
@@ -663,7 +661,6 @@ namespace ViewModel
                         // cannot inject.
                         if (test.current_error_status_desc.Equals("Error"))
                         {
-                            List<etl_test_result_message> l = new List<etl_test_result_message>();
                             SqlConnection cnLogDatabaseMSG = new SqlConnection(connectionString);
                             cnLogDatabaseMSG.Open();
                             SqlCommand cmdLogMSG = new SqlCommand("select idTest, idResult, MessageInformation from log.etl_test_result tr, log.etl_test_result_messages tm" +
