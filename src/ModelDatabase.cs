@@ -640,7 +640,7 @@ namespace ViewModel
                     test.source_schema = split[1];
                     test.source_table_name = split[2].Replace(" ", string.Empty);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                 }
                 // Fin extraer vinculo a table
