@@ -381,7 +381,6 @@ namespace ViewModel
                     }
                     else
                     {
-                        string pk_list_for_testing = "";
                         // Builds a comma-separated select list of all columns except
                         // SYS_CHANGE_VERSION. timestamp/rowversion columns are cast to bigint, and
                         // columns whose type changes are aliased "old" + name. STUFF(...,1,1,'')
@@ -414,8 +413,7 @@ namespace ViewModel
 
                         // A SELECT without FROM always returns one row. When no column matches,
                         // the value is NULL, and DBNull.ToString() gives an empty key.
-                        pk_list_for_testing = t.Rows[0][0].ToString();
-                        s_object.primary_key_columns_for_testing = pk_list_for_testing;
+                        s_object.primary_key_columns_for_testing = t.Rows[0][0].ToString();
                     }
                 }
 
@@ -472,10 +470,7 @@ namespace ViewModel
 
                 #region test's per source object
                 // new list
-                if (s_object.tests_extract_phase_info == null)
-                {
-                    s_object.tests_extract_phase_info = new List<test_extract_phase_info>();
-                }
+                s_object.tests_extract_phase_info = new List<test_extract_phase_info>();
 
                 // collect test'ts
                 SqlCommand queryRow_t = new SqlCommand(@"SELECT *
